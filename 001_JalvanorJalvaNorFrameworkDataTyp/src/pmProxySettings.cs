@@ -47,7 +47,7 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 		public bool UsePassword
 		{
 			get{return this.m_UsePassword;}
-			set{this.CheckChangeProperty("Usepassword", ref m_UsePassword, ref value);}
+			set{this.CheckChangeProperty("UsePassword", ref m_UsePassword, ref value);}
 		}
 
 		public string ProxyAddress

@@ -951,7 +951,9 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
-            if (!this.IsReady() || e.Button != MouseButtons.Left)
+            if (!this.IsReady() || e.Button != MouseButtons.Left
+                || (this.m_CurrentMouseFunction == eMouseFunctions.pan && !this.m_MousePanningEnabled)
+                || (this.m_CurrentMouseFunction == eMouseFunctions.select && !this.m_MouseSelectionEnabled))
             {
                 return;
             }

@@ -13,6 +13,7 @@ using System.Windows.Forms;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using BGDrawingMode = Jalvanor.JalvaNor.Framework.ToolBox.Widgets.GradientPanel.BGDrawingMode;
 namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 {
     /// <summary>

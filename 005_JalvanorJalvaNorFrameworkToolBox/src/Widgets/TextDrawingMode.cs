@@ -1,0 +1,13 @@
+namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
+{
+    /// <summary>
+    /// Direction in which ExtLabel draws its text.
+    /// </summary>
+    public enum TextDrawingMode
+    {
+        Horizontal,
+        HorizontalFlipped,
+        Vertical,
+        VerticalFlipped
+    }
+}
