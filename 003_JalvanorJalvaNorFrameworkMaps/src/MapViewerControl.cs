@@ -526,6 +526,8 @@ namespace Jalvanor.JalvaNor.Framework.Maps
             Boolean result = false;
             try
             {
+                MapDrawer.MapTileManager = this.m_MapTileManager;
+                MapDrawer.OnSizeChanged(this.Size);
                 if (this.m_TileserverDrawer != null & CopyParameters)
                 {
                     MapDrawer.BackColor = this.m_TileserverDrawer.BackColor;
@@ -545,7 +547,6 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 }
 
                 this.m_TileserverDrawer = MapDrawer;
-                this.m_TileserverDrawer.MapTileManager = this.m_MapTileManager;
                 this.m_TileserverDrawer.PropertyChanged += this.m_TilesDrawer_PropertyChanged;
                 this.m_TileserverDrawer.OnRedraw += this.m_MapDrawer_OnRedraw;
                 this.m_TileserverDrawer.OnBusyChanged += this.m_MapDrawer_OnBusyChanged;
