@@ -455,6 +455,7 @@ namespace Jalvanor.JalvaNor.Framework.Tests
 
             RectD mercRect = World();
             mercRect.Left = -Half / 2;
+            mercRect.Right = Half;
             RectD geoRect = Tools.MercToGeo(mercRect);
             Assert.Equal(-90, geoRect.Left, 5);
             Assert.Equal(Tools.MaxLatitude, geoRect.Top, 5);

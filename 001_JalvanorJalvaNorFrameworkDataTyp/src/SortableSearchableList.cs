@@ -125,16 +125,18 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 
 				// This is the unsorted list whose items we shouldnt muck with, for the sake
 				// of safety, and how properties should continue to work.
-				m_UnsortedItems = new ArrayList(this.Count);
+				// This list will always contain the original, unsorted list. So once sorted,
+				// and then searches are done - we can get back to base values and work from there.
+				if (m_UnsortedItems == null)
+				{
+					m_UnsortedItems = new ArrayList(this.Items as ICollection);
+				}
 
-				// Now loop through each item, adding it the the sortedList and unsortedItems
+				// Now loop through each item, adding it the the sortedList
 				foreach (T Item in this.Items)
 				{
 					object Obj = Item;
 					m_SortedList.Add(prop.GetValue(Obj));
-					// This list will always contain the original, unsorted list. So once sorted,
-					// and then searches are done - we can get back to base values and work from there.
-					m_UnsortedItems.Add(Obj);
 				}
 
 				// This will use the default comparer to sort. This means that the type of the property
