@@ -161,16 +161,16 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
         {
             if ( m_GUI == null )
             {
-                DialogResult = DialogResult.Cancel;
                 m_PendingCloseHandled = true;
+                DialogResult = DialogResult.Cancel;
                 Close();
                 return ;
             }
 
             if ( m_GUI.OnConfirm() )
             {
-                DialogResult = DialogResult.OK;
                 m_PendingCloseHandled = true;
+                DialogResult = DialogResult.OK;
                 Close();
             }
         }
@@ -179,8 +179,8 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
         {
             if ( m_GUI == null || m_GUI.OnCancel() )
             {
-                DialogResult = DialogResult.Cancel;
                 m_PendingCloseHandled = true;
+                DialogResult = DialogResult.Cancel;
                 Close();
             }
         }
@@ -189,16 +189,16 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
         {
             if ( m_GUI == null )
             {
-                DialogResult = DialogResult.Cancel;
                 m_PendingCloseHandled = true;
+                DialogResult = DialogResult.Cancel;
                 Close();
                 return ;
             }
 
             if ( m_GUI.OnConfirm() )
             {
-                DialogResult = DialogResult.OK;
                 m_PendingCloseHandled = true;
+                DialogResult = DialogResult.OK;
                 Close();
             }
         }
@@ -207,8 +207,8 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
         {
             if (m_GUI == null || m_GUI.OnCancel())
             {
-                DialogResult = DialogResult.Cancel;
                 m_PendingCloseHandled = true;
+                DialogResult = DialogResult.Cancel;
                 Close();
             }
         }
