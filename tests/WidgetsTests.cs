@@ -62,15 +62,17 @@ namespace Jalvanor.JalvaNor.Framework.Tests
     public class FileDialogTests : IDisposable
     {
         private string m_Folder = TestHelpers.NewTempFolder();
+        private string m_WorkingFolder = Environment.CurrentDirectory;
 
         public FileDialogTests()
         {
-            // The file dialogs open in the folder used last; an empty one keeps them quick.
+            // The file dialogs open in the working folder; an empty one keeps them quick.
             Environment.CurrentDirectory = this.m_Folder;
         }
 
         public void Dispose()
         {
+            Environment.CurrentDirectory = this.m_WorkingFolder;
             Directory.Delete(this.m_Folder, true);
         }
 
@@ -84,13 +86,13 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.Null(error);
             Assert.Equal("some notes", File.ReadAllText(file));
 
-            Dialogs.Click("Open", "notes.txt");
+            Dialogs.Click("Open", file);
             Assert.Equal("some notes", Base.FileToString("Open notes", null, ref error));
-            Dialogs.Click("Open", "notes.txt");
+            Dialogs.Click("Open", file);
             Assert.Equal(file, Base.GetFileToOpen("Open"));
-            Dialogs.Click("Open", "notes.txt");
+            Dialogs.Click("Open", file);
             Assert.Equal(new[] { file }, Base.GetFilesToOpen("Open").ToArray());
-            Dialogs.Click("Save", "other.txt");
+            Dialogs.Click("Save", Path.Combine(this.m_Folder, "other.txt"));
             Assert.Equal(Path.Combine(this.m_Folder, "other.txt"), Base.GetFileToSave("Save", "notes.txt"));
             Dialogs.Click("OK", null);
             Assert.Equal(this.m_Folder, Base.GetFolder("Choose", false, this.m_Folder));
