@@ -226,7 +226,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return Tools.rdEarthCircumference / (MapTileManagerBase.TileSize.Width * MapTileManagerBase.CalcMaxTile(this.m_ZoomLevel));
+                return CalcMetersPerPixel(this.m_ZoomLevel, MapTileManagerBase.TileSize.Width);
             }
         }
 
@@ -234,7 +234,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return Tools.rdEarthCircumference / (MapTileManagerBase.TileSize.Height * MapTileManagerBase.CalcMaxTile(this.m_ZoomLevel));
+                return CalcMetersPerPixel(this.m_ZoomLevel, MapTileManagerBase.TileSize.Height);
             }
         }
 
@@ -668,6 +668,14 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         }
 
         /// <summary>
+        /// Meters that one pixel of a tile with TilePixels pixels per side covers at a zoom level.
+        /// </summary>
+        private static double CalcMetersPerPixel(int Level, int TilePixels)
+        {
+            return Tools.rdEarthCircumference / (TilePixels * MapTileManagerBase.CalcMaxTile(Level));
+        }
+
+        /// <summary>
         /// Highest zoom level whose view still shows MinWidth by MinHeight meters, else the lowest.
         /// </summary>
         private int CalcZoomLevel(double MinWidth, double MinHeight)
@@ -675,7 +683,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
             int minZoom = Convert.ToInt32(this.MinZoomValue);
             for (int level = Convert.ToInt32(this.MaxZoomValue); level > minZoom; level--)
             {
-                double metersPerPixel = Tools.rdEarthCircumference / (MapTileManagerBase.TileSize.Width * MapTileManagerBase.CalcMaxTile(level));
+                double metersPerPixel = CalcMetersPerPixel(level, MapTileManagerBase.TileSize.Width);
                 if (this.m_Size.Width * metersPerPixel >= MinWidth && this.m_Size.Height * metersPerPixel >= MinHeight)
                 {
                     return level;
