@@ -198,6 +198,25 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             this.m_Viewer.SetCenterCoordinate(new PointD(3 * Half, -3 * Half));
             Assert.Equal(Half, this.m_Viewer.CenterCoordinate.X, 3);
             Assert.Equal(Tools.MinMercatorY, this.m_Viewer.CenterCoordinate.Y, 3);
+
+            // A manager with levels 2..4 brings the view into its range: level-2 tiles are asked for.
+            using (TileServer server = new TileServer(TestHelpers.FreePort()))
+            {
+                TestHelpers.UseUIContext();
+                MapTileManagerBase manager = new MapTileManagerBase();
+                List<MapServiceItem> services = new List<MapServiceItem>();
+                services.Add(new MapServiceItem("Stub", server.URL, true, 1, 2, 4, String.Empty));
+                Assert.True(manager.SetMapServiceOnline(services, "Stub"));
+                this.m_Viewer.MapTileManager = manager;
+                Assert.True(this.m_Viewer.SetCenterCoordinate(new PointD(0, 0)));
+                Assert.Equal(2, this.m_Viewer.ZoomValue);
+                using (Bitmap shot = this.ShowAndSnapshot())
+                using (Bitmap tile = new Bitmap(new MemoryStream(TileServer.RenderTile(2, 1, 1))))
+                {
+                    TestHelpers.AssertColor(tile.GetPixel(20, 20), shot.GetPixel(20, 20));
+                }
+                manager.QuitDoWork();
+            }
         }
 
         [Fact]

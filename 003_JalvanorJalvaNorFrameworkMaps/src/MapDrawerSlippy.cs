@@ -259,6 +259,8 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 {
                     this.m_ClientID = this.m_MapTileManager.RegisterClient(this.ReceiveTiles);
                 }
+
+                this.SetZoomLevel(this.m_ZoomLevel);
             }
         }
 
