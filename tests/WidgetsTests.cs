@@ -122,15 +122,29 @@ namespace Jalvanor.JalvaNor.Framework.Tests
     internal class KeyedByteBox : ByteBox
     {
         public void Key(Keys KeyData) { this.OnKeyDown(new KeyEventArgs(KeyData)); }
+        public void ContextMenuKey() { Message m = Message.Create(this.Handle, 0x7B, this.Handle, new IntPtr(-1)); this.WndProc(ref m); }
     }
 
     internal class KeyedIntegerBox : IntegerBox
     {
         public void Key(Keys KeyData) { this.OnKeyDown(new KeyEventArgs(KeyData)); }
+        public void ContextMenuKey() { Message m = Message.Create(this.Handle, 0x7B, this.Handle, new IntPtr(-1)); this.WndProc(ref m); }
     }
 
     public class NumberBoxTests
     {
+        /// <summary>The context menu key (or a right click) opens the widget's own menu.</summary>
+        private static void AssertOwnMenuOpens(TextBox Box, Action ContextMenuKey)
+        {
+            // Mono keeps a text box's default menu in Control.context_menu, where WM_CONTEXTMENU looks
+            // first (the ContextMenu getter hides it); shown, it would wait in a modal menu loop.
+            Assert.Null(typeof(Control).GetField("context_menu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Box));
+            int opened = 0;
+            Box.ContextMenuStrip.Opening += delegate(object sender, CancelEventArgs e) { opened++; e.Cancel = true; };
+            ContextMenuKey();
+            Assert.Equal(1, opened);
+        }
+
         [Fact]
         public void ByteBoxAcceptsOnlyInRangeNumbers()
         {
@@ -174,6 +188,11 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             box.Key(Keys.Control | Keys.V);
             Assert.Equal(1, copies);
             Assert.Equal(1, pastes);
+
+            // The context menu key or a right click opens the widget's own menu, not a default ContextMenu.
+            AssertOwnMenuOpens(box, box.ContextMenuKey);
+            box.ContextMenuStrip.Items["tsmiCopy"].PerformClick();
+            Assert.Equal(2, copies);
         }
 
         [Fact]
@@ -216,6 +235,10 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             box.ShortcutPaste += delegate { pastes++; };
             box.Key(Keys.Control | Keys.V);
             Assert.Equal(1, pastes);
+
+            AssertOwnMenuOpens(box, box.ContextMenuKey);
+            box.ContextMenuStrip.Items["tsmiPaste"].PerformClick();
+            Assert.Equal(2, pastes);
         }
     }
 
@@ -271,6 +294,14 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.True(vertical.Right > 110 && vertical.Top < 10);
             Assert.True(verticalFlipped.Height > 2 * verticalFlipped.Width);
             Assert.True(verticalFlipped.Left < 10 && verticalFlipped.Bottom > 110);
+
+            // Left at its default alignment, MiddleLeft, the text stands at mid height.
+            ExtLabel plain = new ExtLabel();
+            plain.Size = new Size(120, 120);
+            plain.BackColor = Color.White;
+            plain.Text = "MMM";
+            Rectangle middle = Ink(Paint(plain));
+            Assert.True(middle.Top > 40 && middle.Bottom < 80 && middle.Left < 10);
         }
 
         [Fact]

@@ -406,6 +406,8 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 			// this
 			// 
 			this.ContextMenuStrip = this.cmsMenue;
+			// A default ContextMenu (Mono's text box has one) would win over the widget's menu.
+			this.ContextMenu = null;
 			// Assigned through the overridden setter, so the text is parsed and m_Value becomes 0
 			// before MaxLength is applied.
 			Text = "0";

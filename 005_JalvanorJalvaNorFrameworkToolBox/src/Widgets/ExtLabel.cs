@@ -158,6 +158,8 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
             // afterwards change their Color in place, so painting picks up new colors without new
             // brushes being made.
             this.m_FGBrush = new System.Drawing.SolidBrush(this.ForeColor);
+            // The text format follows the default alignment from the start.
+            this.TextAlign = this.m_TextAlign;
         }
         /// <summary>
         /// Gets or sets the background drawing mode.

@@ -440,6 +440,8 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
             this.tsmiSelectAll.Click += new System.EventHandler(this.tsmiSelectAll_Click);
             // 
             this.ContextMenuStrip = cmsMenue;
+            // A default ContextMenu (Mono's text box has one) would win over the widget's menu.
+            this.ContextMenu = null;
             // These assignments go through the overrides. "0" passes the starting range of 0 to
             // 100 and becomes m_OldText, and MaxLength 11 sets MaxNumberOfDigits to 10.
             this.Text = "0";
