@@ -21,6 +21,8 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.Equal("1.2.3 beta4", beta.ToString());
             Assert.Equal(beta, new JalvanorVersion("1.2.3.4"));
             Assert.Equal(release, new JalvanorVersion(new Version(1, 2, 3, 0)));
+            Assert.Equal("4.5.0", new JalvanorVersion(new Version(4, 5)).ToString());
+            Assert.Equal("0.0.0", new JalvanorVersion().ToString());
             Assert.True(beta.IsBeta);
 
             Assert.True(beta < release);
@@ -168,6 +170,18 @@ namespace Jalvanor.JalvaNor.Framework.Tests
 
             list.RemoveSort();
             Assert.Equal("Carl,Anna,Bert,Dora", Names(list));
+
+            // Repeated values: each slot takes an item not yet placed, RemoveSort finds the items themselves.
+            list = new SortableSearchableList<Person>();
+            int[] ages = { 30, 25, 20, 20, 30, 25 };
+            for (int i = 0; i < ages.Length; i++) list.Add(new Person("P" + i, ages[i]));
+            Func<string> ageList = () => String.Join(",", new List<Person>(list).ConvertAll(p => p.Age));
+            ((IBindingList)list).ApplySort(properties["Age"], ListSortDirection.Ascending);
+            Assert.Equal("20,20,25,25,30,30", ageList());
+            ((IBindingList)list).ApplySort(properties["Age"], ListSortDirection.Descending);
+            Assert.Equal("30,30,25,25,20,20", ageList());
+            list.RemoveSort();
+            Assert.Equal("P0,P1,P2,P3,P4,P5", Names(list));
         }
 
         [Fact]

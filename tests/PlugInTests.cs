@@ -86,6 +86,13 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.True(reader.GetPlugInData("Second").Initialized);
             Assert.Null(reader.GetPlugInData("Third"));
             Assert.Null(reader.GetPlugInData<SecondPlugInData>("First"));
+
+            // After a failed load, the defaults are saved without the old error.
+            XmlPlugInDataManager<ITestPlugInData> other = this.Manager();
+            other.FileTitle = "Other";
+            Assert.False(other.LoadData(this.m_File, false));
+            other.DefaultData();
+            Assert.True(other.SaveData(this.m_File));
         }
 
         [Fact]

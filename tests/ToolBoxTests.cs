@@ -32,6 +32,12 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.Equal("2.5 GHz", text);
             Assert.True(Base.TryParseDoubleToHz(440, Nfi, false, out text));
             Assert.Equal("440 Hz", text);
+            Assert.True(Base.TryParseDoubleToHz(433920000, Nfi, true, out text));
+            Assert.Equal("433.92 MHz", text);
+            Assert.True(Base.TryParseDoubleToHz(1234567, Nfi, true, out text));
+            Assert.Equal("1.234 567 MHz", text);
+            Assert.True(Base.TryParseDoubleToHz(12345678.9, Nfi, true, out text));
+            Assert.Equal("12.345 678 9 MHz", text);
 
             Assert.True(Base.TryParseMeterToDouble("1.5 km", Nfi, out value));
             Assert.Equal(1500, value);
@@ -294,6 +300,14 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             other.FileTitle = "Other";
             Assert.False(other.LoadData(this.m_File, false));
             Assert.Contains("does not belong to this application (Other)", other.Error.Message);
+
+            // Left at the default FileVersion, a manager reloads its own file.
+            XmlDataManager<Settings> plain = new XmlDataManager<Settings>(this);
+            plain.Data = new Settings { Name = "plain" };
+            Assert.True(plain.SaveData(this.m_File));
+            plain = new XmlDataManager<Settings>(this);
+            Assert.True(plain.LoadData(this.m_File, false));
+            Assert.Equal("plain", plain.Data.Name);
         }
 
         [Fact]

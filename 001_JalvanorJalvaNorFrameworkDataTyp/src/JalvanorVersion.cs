@@ -24,7 +24,7 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 		private int m_P3Build = 0;
 		private int m_P4BetaRelease = 0;
 
-		public JalvanorVersion()
+		public JalvanorVersion() : this(0, 0, 0)
 		{
 		}
 
@@ -81,7 +81,7 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 			{
 				m_P1Major = NetVersion.Major;
 				m_P2Minor = NetVersion.Minor;
-				m_P3Build = NetVersion.Build;
+				m_P3Build = Math.Max(0, NetVersion.Build);
 
 				m_P4BetaRelease = NetVersion.Revision;
 

@@ -155,8 +155,8 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 				// the boundlist in the proper order. 
 				for (int i = 0; i < this.Count; i++)
 				{
-					// Use a reflected FindCore here for each value
-					int position = Find(prop.Name, m_SortedList[i]);
+					// Look for the value among the slots not yet placed (i and after)
+					int position = FindFrom(i, Item => Equals(prop.GetValue(Item), m_SortedList[i]));
 					if (position != i)
 					{
 						// Shuffle the list
@@ -183,7 +183,7 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 		/// need to implement explicitly! 
 		/// 
 		/// This works by looping through the originally unsorted items list. First, it finds
-		/// the index of that original item in the current sorted list. Next, it compares
+		/// the index of that original item in the current sorted list, from i on. Next, it compares
 		/// the two Items for that location, i.e. are they the same item..if not, we should put 
 		/// the items that are at that location currently to the position. Now the lists are
 		/// the same.
@@ -198,8 +198,8 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 				{
 					// If this is m_UnsortedItems[i]'s position, then don't change it, and don't
 					// incremement i or delete the item in unsortedItems
-					// First get the original value of the property from the unsortedlist at i.
-					int position = Find(SortPropertyCore.Name, m_UnsortedItems[i].GetType().GetProperty(SortPropertyCore.Name).GetValue(m_UnsortedItems[i],null));
+					// First look for the original item itself among the slots not yet restored (i and after).
+					int position = FindFrom(i, Item => Equals(Item, m_UnsortedItems[i]));
 					if (position >= 0 && position != i)
 					{
 						object Old = this[i];
@@ -247,5 +247,19 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 			return -1;
 		}
 
+		/// <summary>
+		/// Returns the index of the first item from Start on that matches, else -1.
+		/// </summary>
+		private int FindFrom(int Start, Predicate<object> Match)
+		{
+			for (int i = Start; i < this.Count; i++)
+			{
+				if (Match(this[i]))
+				{
+					return i;
+				}
+			}
+			return -1;
+		}
 	}
 }

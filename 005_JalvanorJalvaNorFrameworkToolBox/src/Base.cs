@@ -134,14 +134,16 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox
                     if (strValue.Contains(NFI.NumberDecimalSeparator))
                         builder.Append(NFI.NumberDecimalSeparator);
                     
+                    // groups of three counted from the separator, a blank between them
+                    cnt = 0;
                     for (int i = sep + 1; i < strValue.Length; i++)
                     {
-                        builder.Append(strValue[i]);
                         if (cnt >= 3)
                         {
                             cnt = 0;
                             builder.Append(" ");
                         }
+                        builder.Append(strValue[i]);
                         cnt++;
                     }
 

@@ -230,6 +230,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox
             if (String.IsNullOrEmpty(m_FullFileName))
                 AutoSetFileName();
 
+            ClearError();
             try
             {
                 using (XmlTextWriter xwriter = new XmlTextWriter(m_FullFileName, Encoding.UTF8))
