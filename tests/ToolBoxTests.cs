@@ -101,6 +101,8 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.Equal(90, seconds);
             Assert.True(Base.TryParseTimeStringToSeconds("5 ms", Nfi, out seconds));
             Assert.Equal(0.005, seconds, 12);
+            Assert.True(Base.TryParseTimeStringToSeconds("30s", Nfi, out seconds));
+            Assert.Equal(30, seconds);
             Assert.False(Base.TryParseTimeStringToSeconds("1:xx", Nfi, out seconds));
         }
     }

@@ -269,7 +269,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox
                         }
                     }
 
-                    str = Value.Remove(idxResult);
+                    str = Char.IsLetter(tmp) ? Value.Remove(idxResult) : Value;
                 }
                 else if(Value.Contains(Unit))
                 {
