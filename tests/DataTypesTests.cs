@@ -83,6 +83,9 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.False((bool)unknown);
             Assert.True(no == TriState.FALSE);
             Assert.True(no != unknown);
+            Assert.True(yes.Equals((object)(TriState)true));
+            Assert.False(no.Equals(TriState.TRUE));
+            Assert.False(yes.Equals("TRUE"));
             Assert.Equal("UNKNOWN", unknown.ToString());
             yes.Reset();
             Assert.Equal(TriState.UNKNOWN, yes.State);
@@ -170,6 +173,16 @@ namespace Jalvanor.JalvaNor.Framework.Tests
 
             list.RemoveSort();
             Assert.Equal("Carl,Anna,Bert,Dora", Names(list));
+            // Once the sort is removed, a new item stays where it was added.
+            list.AddNew().Name = "Eve";
+            list.EndNew(4);
+            Assert.Equal("Carl,Anna,Bert,Dora,Eve", Names(list));
+
+            // An unset property value sorts first and is no obstacle to a search.
+            list[4].Name = null;
+            bindingList.ApplySort(properties["Name"], ListSortDirection.Ascending);
+            Assert.Null(list[0].Name);
+            Assert.Equal(3, list.Find("Name", "Carl"));
 
             // Repeated values: each slot takes an item not yet placed, RemoveSort finds the items themselves.
             list = new SortableSearchableList<Person>();
@@ -246,6 +259,7 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.False(pair.Equals(new DesignatorValuePair<int>("Size", 5)));
             Assert.False(pair.Equals(new DesignatorValuePair<long>("Speed", 5)));
             Assert.True(new DesignatorValuePair<string>("A", null).Equals(new DesignatorValuePair<string>("A", null)));
+            Assert.Single(new HashSet<DesignatorValuePair<int>> { pair, new DesignatorValuePair<int>("Speed", 5) });
         }
     }
 

@@ -59,7 +59,7 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return (this.Designator == null ? 0 : this.Designator.GetHashCode()) ^ (this.Value == null ? 0 : this.Value.GetHashCode());
 		}
 
 		public override string ToString()

@@ -25,7 +25,10 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 			try
 			{
 				fs = new FileStream (Filename, FileMode.Open, FileAccess.Read);
-				img = Image.FromStream(fs);
+				// The image reads its stream for its whole life: a copy in memory leaves the file free.
+				MemoryStream ms = new MemoryStream();
+				fs.CopyTo(ms);
+				img = Image.FromStream(ms);
 			}
 			catch
 			{
@@ -55,7 +58,10 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 			try
 			{
 				fs = new FileStream (Filename, FileMode.Open, FileAccess.Read);
-				bm = Image.FromStream(fs) as Bitmap;
+				// The image reads its stream for its whole life: a copy in memory leaves the file free.
+				MemoryStream ms = new MemoryStream();
+				fs.CopyTo(ms);
+				bm = Image.FromStream(ms) as Bitmap;
 			}
 			catch
 			{

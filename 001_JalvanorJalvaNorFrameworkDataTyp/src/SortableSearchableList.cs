@@ -190,6 +190,8 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 		/// </summary>
 		protected override void RemoveSortCore()
 		{
+			// New items are no longer sorted in.
+			m_SortPropertyValue = null;
 			// Only try t restore an unsorted list if it sorted.
 			if (m_UnsortedItems != null)
 			{
@@ -237,7 +239,7 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 					// Get the object at the specified index, and call the property
 					// on it to get its value, then compare it.
 					T LookupItem = this.Items[i];
-					if (propInfo.GetValue(LookupItem, null).Equals(key))
+					if (Object.Equals(propInfo.GetValue(LookupItem, null), key))
 					{
 						return i;
 					}

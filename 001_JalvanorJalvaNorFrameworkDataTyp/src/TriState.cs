@@ -162,7 +162,7 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 		#region Überladungen
 		public override bool Equals(Object obj)
 		{
-			if (obj==null)
+			if (!(obj is TriState))
 			{
 				return false;
 			}
