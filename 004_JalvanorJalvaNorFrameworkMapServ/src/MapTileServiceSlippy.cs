@@ -48,6 +48,7 @@ namespace Jalvanor.JalvaNor.Framework.MapServices {
         xMapTiles.Add(xMapTile);
 
       }
+      FontSmall.Dispose();
       
       return xMapTiles;
     }
@@ -89,7 +90,10 @@ namespace Jalvanor.JalvaNor.Framework.MapServices {
         using (WebResponse xResponse = xRequest.GetResponse()) {
           // Let's read the response now.
           using (Stream xDataStream = xResponse.GetResponseStream()) {
-            xImage = Image.FromStream(xDataStream);
+            // The image reads its stream for its whole life: it gets a copy in memory.
+            MemoryStream xMemoryStream = new MemoryStream();
+            xDataStream.CopyTo(xMemoryStream);
+            xImage = Image.FromStream(xMemoryStream);
           }
         }
       }
