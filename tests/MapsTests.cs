@@ -108,6 +108,21 @@ namespace Jalvanor.JalvaNor.Framework.Tests
                 TestHelpers.AssertColor(TileColor(1, 0, 1), shot.GetPixel(130, 400));
                 TestHelpers.AssertColor(Color.White, shot.GetPixel(100, 100));
             }
+
+            // A cache from level 7 on holds 128 X folders; its centre is found among them all.
+            for (int x = 0; x < 128; x++)
+            {
+                Directory.CreateDirectory(Path.Combine(this.m_Folder, "Deep", "7", x.ToString()));
+            }
+            File.WriteAllText(Path.Combine(this.m_Folder, "Deep", "7", "63", "40.png"), "tile");
+            List<MapServiceItem> services = new List<MapServiceItem>();
+            services.Add(new MapServiceItem("Deep", String.Empty, true, 1, 0, 18, String.Empty));
+            Assert.True(this.m_Manager.SetMapServiceOffline(this.m_Folder, services, "Deep"));
+            Assert.True(this.m_Viewer.FreeStart());
+            Assert.Equal(7, this.m_Viewer.ZoomValue);
+            double size = Tools.rdEarthCircumference / 128;
+            Assert.Equal(63.5 * size - Half, this.m_Viewer.CenterCoordinate.X, 3);
+            Assert.Equal(Half - 40.5 * size, this.m_Viewer.CenterCoordinate.Y, 3);
         }
 
         [Fact]
@@ -122,6 +137,19 @@ namespace Jalvanor.JalvaNor.Framework.Tests
                 TestHelpers.AssertColor(Color.DarkGray, shot.GetPixel(255, 250));
                 TestHelpers.AssertColor(TileColor(2, 0, 1), shot.GetPixel(100, 250));
             }
+
+            // A request whose list the client changes while it is served ends alone; the next one is served.
+            List<MapTile> received = new List<MapTile>();
+            int client = this.m_Manager.RegisterClient(delegate(List<MapTile> Tiles) { received.AddRange(Tiles); });
+            List<MapTile> many = new List<MapTile>();
+            for (int i = 0; i < 1000; i++) many.Add(new MapTile(10, new Point(i, 0)));
+            this.m_Manager.RequestTilesAsync(client, false, many);
+            Assert.True(TestHelpers.PumpUntil(() => received.Count > 0, 20000));
+            many.Add(new MapTile(10, new Point(0, 1)));
+            this.m_Manager.RequestTilesAsync(client, false, new List<MapTile> { new MapTile(2, new Point(0, 1)) });
+            Assert.True(TestHelpers.PumpUntil(() => received.Exists(t => t.Zoom == 2), 20000));
+            Assert.True(received.Count < 1000);
+            TestHelpers.AssertColor(TileColor(2, 0, 1), received.Find(t => t.Zoom == 2).Data.GetPixel(5, 5));
         }
 
         [Fact]

@@ -361,10 +361,10 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         public bool ClearAllRequests()
         {
             bool bStatus = true;
-            m_CancelCurrentQueries = true;
 
             lock (m_SyncLock)
             {
+                m_CancelCurrentQueries = true;
                 m_Queries.Clear();
             }
             return bStatus;
@@ -462,12 +462,12 @@ namespace Jalvanor.JalvaNor.Framework.Maps
             {
                 while (m_Context != null && m_QuitDoWork == false)
                 {
-                    m_CancelCurrentQueries = false;
                     ReceiveTiles ResponseMethod = null;
 
                     TQC = null;
                     lock (m_SyncLock)
                     {
+                        m_CancelCurrentQueries = false;  //only together with taking a query, so that a ClearAllRequests in between is not lost
                         if (m_Queries.Count > 0)
                         {
                             TQC = m_Queries[0];
@@ -493,91 +493,129 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                         continue;
                     }
 
-                    refMapTilesTmp.Clear();
-
-                    //Auslieferung der einzelnen Kacheln des angefragten MapTiles
-                    foreach (MapTile mt in TQC.MapTiles)
+                    try
                     {
-                        if (m_CancelCurrentQueries == true)
-                        {
-                            refMapTilesTmp.Clear();
-                            break;
-                        }
+                        refMapTilesTmp.Clear();
 
-                        //Kartenserver aus der Liste der Kartenserver abrufen, der Eintrag wird anschließend gelöscht
-                        if (TQC.Server != null && TQC.Server.Count > 0)
+                        //Auslieferung der einzelnen Kacheln des angefragten MapTiles
+                        foreach (MapTile mt in TQC.MapTiles)
                         {
-                            sServer = TQC.Server[0];
-                            TQC.Server.RemoveAt(0);
-                        }
-                        else
-                        {
-                            sServer = string.Empty;
-                        }
-
-                        //nur vernünftige Werte abrufen
-                        if (mt.Zoom >= 0 && mt.TileIndex.X >= 0 && mt.TileIndex.Y >= 0)
-                        {
-                            //nur vernünftige Werte abrufen
-                            int nMaxTile = System.Convert.ToInt32(CalcMaxTile(mt.Zoom));
-                            if (mt.TileIndex.X < nMaxTile && mt.TileIndex.Y < nMaxTile && !string.IsNullOrEmpty(sServer))
+                            if (m_CancelCurrentQueries == true)
                             {
-                                try
+                                refMapTilesTmp.Clear();
+                                break;
+                            }
+
+                            //Kartenserver aus der Liste der Kartenserver abrufen, der Eintrag wird anschließend gelöscht
+                            if (TQC.Server != null && TQC.Server.Count > 0)
+                            {
+                                sServer = TQC.Server[0];
+                                TQC.Server.RemoveAt(0);
+                            }
+                            else
+                            {
+                                sServer = string.Empty;
+                            }
+
+                            //nur vernünftige Werte abrufen
+                            if (mt.Zoom >= 0 && mt.TileIndex.X >= 0 && mt.TileIndex.Y >= 0)
+                            {
+                                //nur vernünftige Werte abrufen
+                                int nMaxTile = System.Convert.ToInt32(CalcMaxTile(mt.Zoom));
+                                if (mt.TileIndex.X < nMaxTile && mt.TileIndex.Y < nMaxTile && !string.IsNullOrEmpty(sServer))
                                 {
-                                    if (TQC.IsOnlineMode)
+                                    try
                                     {
-                                        //Abfrage aus dem Internet als Bitmap
-                                        //entsprechend der Offlinebedingung muss dieser Wert in den Cache geschrieben werden (Methode ResponseTilesAsync(List<MapTile> MapTiles))
-                                        mt.Data = TQC.Service.GetTileImage(mt, sServer, null);
-                                    }
-                                    else
-                                    {
-                                        //Abfrage und Auslieferung aus dem Cache
-                                        sPath = sServer + PathSep + mt.Zoom.ToString() + PathSep + mt.TileIndex.X.ToString() + PathSep + mt.TileIndex.Y.ToString() + ".png";
-                                        if (File.Exists(sPath) == true)
+                                        if (TQC.IsOnlineMode)
                                         {
-                                            mt.Data = Jalvanor.JalvaNor.Framework.DataTypes.NImage.BitmapFromFile(sPath);
+                                            //Abfrage aus dem Internet als Bitmap
+                                            //entsprechend der Offlinebedingung muss dieser Wert in den Cache geschrieben werden (Methode ResponseTilesAsync(List<MapTile> MapTiles))
+                                            mt.Data = TQC.Service.GetTileImage(mt, sServer, null);
+                                        }
+                                        else
+                                        {
+                                            //Abfrage und Auslieferung aus dem Cache
+                                            sPath = sServer + PathSep + mt.Zoom.ToString() + PathSep + mt.TileIndex.X.ToString() + PathSep + mt.TileIndex.Y.ToString() + ".png";
+                                            if (File.Exists(sPath) == true)
+                                            {
+                                                mt.Data = Jalvanor.JalvaNor.Framework.DataTypes.NImage.BitmapFromFile(sPath);
+                                            }
                                         }
                                     }
+                                    catch (Exception)
+                                    {
+                                        mt.Data = null;
+                                    }
+                                }
+                            }
+
+                            //Wenn Bitmapauslieferung gestört ist --> Hilfsbitmap erzeugen, das für Offset- und 
+                            //Indextests im Map-Control selber dienen kann
+                            if (mt.Data == null)
+                            {
+                                Graphics GraphicsTile = null;
+                                try
+                                {
+                                    mt.Data = new Bitmap(TileSize.Width, TileSize.Height);
+                                    GraphicsTile = Graphics.FromImage(mt.Data);
+                                    GraphicsTile.FillRectangle(Brushes.DarkGray, 0, 0, 256, 256);
+                                    //Sollte Speicherkritisch sein wegen Repaint-Ereignis und Timings-Geschwindigkeit
+                                    GraphicsTile.DrawString("ZI:" + mt.Zoom.ToString(), fontTiles, Brushes.Black, 2, 64);
+                                    GraphicsTile.DrawString("XI: " + mt.TileIndex.X.ToString(), fontTiles, Brushes.Black, 2, 128);
+                                    GraphicsTile.DrawString("YI: " + mt.TileIndex.Y.ToString(), fontTiles, Brushes.Black, 2, 192);
+                                    GraphicsTile.Dispose();
                                 }
                                 catch (Exception)
                                 {
+                                    if (GraphicsTile != null)
+                                    {
+                                        GraphicsTile.Dispose();
+                                        GraphicsTile = null;
+                                    }
                                     mt.Data = null;
                                 }
                             }
-                        }
+                            refMapTilesTmp.Add(mt);
 
-                        //Wenn Bitmapauslieferung gestört ist --> Hilfsbitmap erzeugen, das für Offset- und 
-                        //Indextests im Map-Control selber dienen kann
-                        if (mt.Data == null)
-                        {
-                            Graphics GraphicsTile = null;
-                            try
+
+                            //nach 5 Kacheln, die empfangen wurden, wird die Pakettabelle ausgeliefert
+                            if (refMapTilesTmp.Count >= nPackageSize)
                             {
-                                mt.Data = new Bitmap(TileSize.Width, TileSize.Height);
-                                GraphicsTile = Graphics.FromImage(mt.Data);
-                                GraphicsTile.FillRectangle(Brushes.DarkGray, 0, 0, 256, 256);
-                                //Sollte Speicherkritisch sein wegen Repaint-Ereignis und Timings-Geschwindigkeit
-                                GraphicsTile.DrawString("ZI:" + mt.Zoom.ToString(), fontTiles, Brushes.Black, 2, 64);
-                                GraphicsTile.DrawString("XI: " + mt.TileIndex.X.ToString(), fontTiles, Brushes.Black, 2, 128);
-                                GraphicsTile.DrawString("YI: " + mt.TileIndex.Y.ToString(), fontTiles, Brushes.Black, 2, 192);
-                                GraphicsTile.Dispose();
-                            }
-                            catch (Exception)
-                            {
-                                if (GraphicsTile != null)
+                                List<MapTile> TilesToSend = new List<MapTile>();
+                                //move the tiles to TilesToSend and refresh MapTileList
+                                foreach (MapTile mtLoaded in refMapTilesTmp)
                                 {
-                                    GraphicsTile.Dispose();
-                                    GraphicsTile = null;
+                                    TilesToSend.Add(new MapTile(mtLoaded)); //full data copy
                                 }
-                                mt.Data = null;
+
+                                if (m_Context != null && ResponseMethod != null && m_CancelCurrentQueries == false)
+                                {
+                                    m_Context.Post(delegate(object state)
+                                    {
+                                        ResponseMethod(TilesToSend);
+                                    }, null);
+                                }
+                                else
+                                {
+                                    TilesToSend = null;
+                                }
+                                refMapTilesTmp.Clear();
+                            }   //if (refMapTilesTmp.Count >= nPackageSize)
+
+                            //ExitThread
+                            if (m_Context == null)
+                            {
+                                return;
                             }
+                        }   //foreach (MapTile mt in TQC.MapTiles)
+
+                        if (m_Context == null)
+                        {
+                            return;
                         }
-                        refMapTilesTmp.Add(mt);
 
-
-                        //nach 5 Kacheln, die empfangen wurden, wird die Pakettabelle ausgeliefert
-                        if (refMapTilesTmp.Count >= nPackageSize)
+                        //Rest der Queue (max. nPackageSize-1) muss auch noch ausgeliefert werden
+                        if (m_CancelCurrentQueries == false && refMapTilesTmp.Count > 0)
                         {
                             List<MapTile> TilesToSend = new List<MapTile>();
                             //move the tiles to TilesToSend and refresh MapTileList
@@ -597,42 +635,11 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                             {
                                 TilesToSend = null;
                             }
-                            refMapTilesTmp.Clear();
-                        }   //if (refMapTilesTmp.Count >= nPackageSize)
-
-                        //ExitThread
-                        if (m_Context == null)
-                        {
-                            return;
                         }
-                    }   //foreach (MapTile mt in TQC.MapTiles)
-
-                    if (m_Context == null)
-                    {
-                        return;
                     }
-
-                    //Rest der Queue (max. nPackageSize-1) muss auch noch ausgeliefert werden
-                    if (m_CancelCurrentQueries == false && refMapTilesTmp.Count > 0)
+                    catch (Exception)
                     {
-                        List<MapTile> TilesToSend = new List<MapTile>();
-                        //move the tiles to TilesToSend and refresh MapTileList
-                        foreach (MapTile mtLoaded in refMapTilesTmp)
-                        {
-                            TilesToSend.Add(new MapTile(mtLoaded)); //full data copy
-                        }
-
-                        if (m_Context != null && ResponseMethod != null && m_CancelCurrentQueries == false)
-                        {
-                            m_Context.Post(delegate(object state)
-                            {
-                                ResponseMethod(TilesToSend);
-                            }, null);
-                        }
-                        else
-                        {
-                            TilesToSend = null;
-                        }
+                        //a failed query ends only itself, the worker goes on with the next one
                     }
 
                 }   //while (m_Context != null && m_QuitDoWork == false)
@@ -1118,25 +1125,22 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 DirectoryInfo di = new DirectoryInfo(Path);
                 arSubDirInfo = di.GetDirectories();
 
-                //es sollten max. 100 Zoom-Level geben --> kommt direkt von der Zoom-Drive-Datei. Gedacht sind bis zu 30 +/-100
-                if (arSubDirInfo.Length < 100)
+                //der Ordner hält Zoom-Level oder die X-Indizes eines Zoom-Levels (ab Zoom-Level 7 über 100)
+                foreach (DirectoryInfo sdi in arSubDirInfo)
                 {
-                    foreach (DirectoryInfo sdi in arSubDirInfo)
+                    if (int.TryParse(sdi.Name, out nTmpIndex) == true && (nTmpIndex >= 0 | bNegativeAllowed == true))
                     {
-                        if (int.TryParse(sdi.Name, out nTmpIndex) == true && (nTmpIndex >= 0 | bNegativeAllowed == true))
+                        if (nTmpIndex < MinIndex)
                         {
-                            if (nTmpIndex < MinIndex)
-                            {
-                                MinIndex = nTmpIndex;
-                            }
-                            if (nTmpIndex > MaxIndex)
-                            {
-                                MaxIndex = nTmpIndex;
-                            }
+                            MinIndex = nTmpIndex;
                         }
-                    }   //foreach 
-                    bRetVal = (MaxIndex >= MinIndex);
-                }
+                        if (nTmpIndex > MaxIndex)
+                        {
+                            MaxIndex = nTmpIndex;
+                        }
+                    }
+                }   //foreach 
+                bRetVal = (MaxIndex >= MinIndex);
             }
             catch (Exception)
             {
@@ -1194,7 +1198,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                         }
                     }
                 }   //foreach 
-                bRetVal = true;
+                bRetVal = (MaxIndex >= MinIndex);
             }
             catch (Exception)
             {

@@ -374,7 +374,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     return;
                 }
 
-                if (!this.m_TileserverDrawer.Selection.Equals(this.ZoomValue))
+                if (!this.ZoomValue.Equals(value))
                 {
                     this.m_TileserverDrawer.ZoomValue = value;
                     this.Invalidate();
@@ -761,6 +761,27 @@ namespace Jalvanor.JalvaNor.Framework.Maps
             this.m_TileserverDrawer.OnSizeChanged(this.Size);
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.m_CrosshairsPen.Dispose();
+                this.m_ScaleBrush.Dispose();
+                this.m_ScaleBackBrush.Dispose();
+                this.m_ScalePan.Dispose();
+                this.m_ScaleFormat.Dispose();
+                this.m_CopyrightBrush.Dispose();
+                this.m_CopyrightBackBrush.Dispose();
+                this.m_CopyrightFormat.Dispose();
+                if (this.m_FGBuffer != null)
+                {
+                    this.m_FGBuffer.Dispose();
+                    this.m_FGBuffer = null;
+                }
+            }
+            base.Dispose(disposing);
+        }
+
         private void m_MapDrawer_OnRedraw(Object sender, EventArgs e)
         {
             this.Invalidate();
@@ -901,6 +922,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
         protected override void OnPaint(PaintEventArgs e)
         {
+            Graphics g = null;
             try
             {
 
@@ -921,7 +943,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     this.m_FGBuffer = new Bitmap(this.Size.Width, this.Size.Height);
                 }
 
-                Graphics g = Graphics.FromImage(this.m_FGBuffer);
+                g = Graphics.FromImage(this.m_FGBuffer);
                 this.m_TileserverDrawer.DrawMap(g);
 
                 if (this.m_bCrosshairsVisible)
@@ -935,7 +957,6 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 this.DrawScale(g);
                 this.DrawCopyright(g);
 
-                g.Dispose();
                 e.Graphics.DrawImageUnscaled(this.m_FGBuffer, 0, 0);
 
             }
@@ -945,6 +966,10 @@ namespace Jalvanor.JalvaNor.Framework.Maps
             }
             finally
             {
+                if (g != null)
+                {
+                    g.Dispose();
+                }
                 base.OnPaint(e);
             }
         }
