@@ -38,6 +38,10 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.Equal("1.234 567 MHz", text);
             Assert.True(Base.TryParseDoubleToHz(12345678.9, Nfi, true, out text));
             Assert.Equal("12.345 678 9 MHz", text);
+            Assert.True(Base.TryParseDoubleToHz(0.5, Nfi, false, out text));
+            Assert.Equal("0.5 Hz", text);
+            Assert.True(Base.TryParseDoubleToHz(0, Nfi, false, out text));
+            Assert.Equal("0 Hz", text);
 
             Assert.True(Base.TryParseMeterToDouble("1.5 km", Nfi, out value));
             Assert.Equal(1500, value);
@@ -77,6 +81,10 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.Equal("2.50 MW", text);
             Assert.True(Base.TryParseDoubleToUnit(1.2345678, "", "V", Nfi, false, true, out text));
             Assert.Equal("1.234,567,8  V", text);
+            Assert.True(Base.TryParseDoubleToUnit(0, "", "V", Nfi, false, false, out text));
+            Assert.Equal("0  V", text);
+            Assert.True(Base.TryParseDoubleToUnit(-0.005, "", "V", Nfi, false, false, out text));
+            Assert.Equal("-5 mV", text);
 
             KeyValuePair<string, double> unit = Base.GetUnitFactorAndPrefix(25000);
             Assert.Equal("k", unit.Key);
@@ -119,6 +127,7 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.False(Base.IsHex("G1"));
 
             Assert.Equal(new[] { "a", "\"b,c\"", "", "d" }, Base.Split("a,\"b,c\",,d").ToArray());
+            Assert.Equal(new[] { "a", "" }, Base.Split("a,").ToArray());
             Assert.Matches(@"^\d{4}-\d\d-\d\d_\d\d-\d\d-\d\d$", Base.TimeStamp());
 
             DataTable table = new DataTable("Parts");
@@ -134,6 +143,7 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             handler += delegate { calls += 10; };
             Base.ClearDelegate(ref handler);
             Assert.Null(handler);
+            Base.ClearDelegate(ref handler);
 
             string folder = TestHelpers.NewTempFolder();
             Assert.True(Base.CheckFolder(folder));

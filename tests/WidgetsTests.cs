@@ -122,12 +122,16 @@ namespace Jalvanor.JalvaNor.Framework.Tests
     internal class KeyedByteBox : ByteBox
     {
         public void Key(Keys KeyData) { this.OnKeyDown(new KeyEventArgs(KeyData)); }
+        public void Type(char Digit) { Message m = Message.Create(this.Handle, 0x102, new IntPtr(Digit), IntPtr.Zero); this.WndProc(ref m); }
+        public void Leave() { this.OnLostFocus(EventArgs.Empty); }
         public void ContextMenuKey() { Message m = Message.Create(this.Handle, 0x7B, this.Handle, new IntPtr(-1)); this.WndProc(ref m); }
     }
 
     internal class KeyedIntegerBox : IntegerBox
     {
         public void Key(Keys KeyData) { this.OnKeyDown(new KeyEventArgs(KeyData)); }
+        public void Type(char Digit) { Message m = Message.Create(this.Handle, 0x102, new IntPtr(Digit), IntPtr.Zero); this.WndProc(ref m); }
+        public void Leave() { this.OnLostFocus(EventArgs.Empty); }
         public void ContextMenuKey() { Message m = Message.Create(this.Handle, 0x7B, this.Handle, new IntPtr(-1)); this.WndProc(ref m); }
     }
 
@@ -151,11 +155,17 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             KeyedByteBox box = new KeyedByteBox();
             int threeDigits = 0;
             box.ThreeDigitsEntered += delegate { threeDigits++; };
+            int changes = 0;
+            box.ValueChanged += delegate { changes++; };
             box.Maximum = 200;
 
+            // A cleared box counts as 0; copying it puts nothing on the clipboard.
+            box.Text = "";
+            box.ContextMenuStrip.Items["tsmiCopy"].PerformClick();
             box.Text = "150";
             Assert.Equal(150, box.Value);
             Assert.Equal(1, threeDigits);
+            Assert.Equal(1, changes);
             box.Text = "250";
             box.Text = "-1";
             box.Text = "1x";
@@ -171,6 +181,21 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.Equal(150, box.Value);
             box.Key(Keys.OemPeriod);
             Assert.Equal(4, threeDigits);
+            Assert.Equal(3, changes);
+
+            // Typed digit by digit, a number passes below Minimum; left there, it gives way.
+            box.Minimum = 100;
+            box.SelectAll();
+            box.Type('1');
+            box.Type('2');
+            Assert.Equal("12", box.Text);
+            Assert.Equal(150, box.Value);
+            box.Type('5');
+            Assert.Equal(125, box.Value);
+            box.SelectAll();
+            box.Type('1');
+            box.Leave();
+            Assert.Equal("125", box.Text);
 
             box.Maximum = 100;
             Assert.Equal(100, box.Value);
@@ -199,8 +224,9 @@ namespace Jalvanor.JalvaNor.Framework.Tests
         public void IntegerBoxAcceptsOnlyInRangeNumbers()
         {
             KeyedIntegerBox box = new KeyedIntegerBox();
-            int digitsReached = 0;
+            int digitsReached = 0, changes = 0;
             box.MaxNumberOfDigitsReached += delegate { digitsReached++; };
+            box.ValueChanged += delegate { changes++; };
             box.Minimum = -50;
             box.MaxNumberOfDigits = 2;
             Assert.Equal(3, box.MaxLength);
@@ -226,6 +252,19 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             box.InterceptArrowKeys = false;
             box.Key(Keys.Down);
             Assert.Equal(7, box.Value);
+            Assert.Equal(4, changes);
+
+            // Typed digit by digit, a number passes below Minimum; left there, it gives way.
+            box.Minimum = 10;
+            box.SelectAll();
+            box.Type('1');
+            box.Type('5');
+            Assert.Equal(15, box.Value);
+            box.SelectAll();
+            box.Type('1');
+            Assert.Equal("1", box.Text);
+            box.Leave();
+            Assert.Equal("15", box.Text);
 
             box.Maximum = -60;
             Assert.Equal(-60, box.Minimum);
@@ -249,8 +288,20 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             using (Form form = new Form())
             {
                 form.Controls.Add(Control);
-                return TestHelpers.Snapshot(Control);
+                Bitmap shot = TestHelpers.Snapshot(Control);
+                // The form disposes the controls it still holds; the test paints this one again.
+                form.Controls.Remove(Control);
+                return shot;
             }
+        }
+
+        private static List<int> Pixels(Bitmap Shot)
+        {
+            List<int> pixels = new List<int>();
+            for (int x = 0; x < Shot.Width; x++)
+                for (int y = 0; y < Shot.Height; y++)
+                    pixels.Add(Shot.GetPixel(x, y).ToArgb());
+            return pixels;
         }
 
         /// <summary>Bounds of the dark (text) pixels.</summary>
@@ -302,6 +353,22 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             plain.Text = "MMM";
             Rectangle middle = Ink(Paint(plain));
             Assert.True(middle.Top > 40 && middle.Bottom < 80 && middle.Left < 10);
+
+            // Without colours of its own, the label takes its parent's.
+            ExtLabel inherited = new ExtLabel();
+            inherited.Size = new Size(120, 120);
+            inherited.Text = "MMM";
+            using (Form form = new Form())
+            {
+                form.BackColor = Color.Red;
+                form.ForeColor = Color.Blue;
+                form.Controls.Add(inherited);
+                using (Bitmap shot = TestHelpers.Snapshot(inherited))
+                {
+                    TestHelpers.AssertColor(Color.Red, shot.GetPixel(110, 10));
+                    Assert.Contains(Color.Blue.ToArgb(), Pixels(shot));
+                }
+            }
         }
 
         [Fact]
@@ -356,6 +423,18 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             {
                 Assert.True(shot.GetPixel(50, 1).GetBrightness() > 0.9);
                 Assert.True(shot.GetPixel(50, 38).GetBrightness() < 0.1);
+            }
+
+            // Without a back colour of its own, the panel takes its parent's.
+            GradientPanel inherited = new GradientPanel();
+            using (Form form = new Form())
+            {
+                form.BackColor = Color.Red;
+                form.Controls.Add(inherited);
+                using (Bitmap shot = TestHelpers.Snapshot(inherited))
+                {
+                    TestHelpers.AssertColor(Color.Red, shot.GetPixel(10, 10));
+                }
             }
         }
     }
@@ -429,12 +508,18 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             NamePage page = null;
             Form shown = null;
             string[] texts = null;
+            int[] bottoms = null;
             Dialogs.WhenShown(delegate(Form dialog)
             {
                 shown = dialog;
                 page = Dialogs.Find<NamePage>(dialog, p => true);
                 page.Rename("Renamed");
                 texts = new[] { dialog.Text, Dialogs.Find<Button>(dialog, b => b.TabIndex == 1).Text, Dialogs.Find<Button>(dialog, b => b.TabIndex == 2).Text };
+                // The page fills the room above the buttons. (Mono docks the children of a form that
+                // sizes itself only once it does not, so the test turns that off.)
+                dialog.AutoSize = false;
+                dialog.PerformLayout();
+                bottoms = new[] { Dialogs.Find<Panel>(dialog, b => b.Dock == DockStyle.Bottom).Top, page.Bottom };
                 page.Accept = false;
                 page.Confirm();
                 page.Accept = true;
@@ -446,6 +531,7 @@ namespace Jalvanor.JalvaNor.Framework.Tests
 
             Assert.Same(page, result);
             Assert.Equal(new[] { "Renamed", "Take", "Drop" }, texts);
+            Assert.Equal(bottoms[0], bottoms[1]);
             Assert.NotNull(shown.Icon);
             Assert.Equal(2, result.Confirms);
         }

@@ -105,7 +105,8 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox
             Result = "";
             try
             {
-                double pow = Math.Floor(Math.Log(Value) / Math.Log(1000));
+                // below 1 kHz (and for 0) plain Hz: HzUnits has no smaller prefix
+                double pow = Math.Max(0, Math.Floor(Math.Log(Value) / Math.Log(1000)));
                 double num = Value / Math.Pow(1000, pow);
                 string txt = Enum.GetName(typeof(HzUnits), (int)pow);
                 strValue = num.ToString(NFI);
@@ -122,12 +123,12 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox
 
                     for (int i = sep - 1; i >= 0; i--)
                     {
-                        builder.Insert(0, strValue[i]);
                         if (cnt >= 3)
                         {
                             cnt = 0;
                             builder.Insert(0, " ");
                         }
+                        builder.Insert(0, strValue[i]);
                         cnt++;
                     }
 
@@ -329,7 +330,8 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox
 
             try
             {
-                pow = Math.Floor(Math.Log(Value) / Math.Log(1000));
+                // 0 has no logarithm, a negative value takes the prefix of its amount
+                pow = Value == 0 ? 0 : Math.Floor(Math.Log(Math.Abs(Value)) / Math.Log(1000));
                 num = Value / Math.Pow(1000, pow);
 
                 if (UseNumberDecimalDigits)
@@ -626,6 +628,8 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox
             iCopyLength = s.Length - iSplitStart;
             if (iCopyLength > 0)
                 split.Add(s.Substring(iSplitStart, iCopyLength));
+            else if (iSplitStart > 0)
+                split.Add("");                 // empty last field after a trailing comma
 
             return split;
         }
@@ -1215,6 +1219,8 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox
         #region Events
         public static void ClearDelegate(ref EventHandler DelegateToClear)
         {
+            if (DelegateToClear == null)
+                return;
             foreach (Delegate d in DelegateToClear.GetInvocationList())
             {
                 DelegateToClear = (EventHandler)Delegate.Remove(DelegateToClear, d);

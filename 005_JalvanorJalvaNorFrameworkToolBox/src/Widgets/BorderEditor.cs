@@ -162,33 +162,33 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 			
 			Graphics g = e.Graphics;
 
-			// Each side bar is one sixth of the clip area thick. At the 40 by 120 size, delta_x is
-			// 6 and delta_y is 20, so the left bar covers x 0 to 6 and y 20 to 100, and the
-			// corners stay unpainted.
-			int delta_x = e.ClipRectangle.Width / 6;
-			int delta_y = e.ClipRectangle.Height / 6;
+			// Each side bar is one sixth of the control thick, whatever part of it is repainted. At
+			// the 40 by 120 size, delta_x is 6 and delta_y is 20, so the left bar covers x 0 to 6
+			// and y 20 to 100, and the corners stay unpainted.
+			int delta_x = this.ClientRectangle.Width / 6;
+			int delta_y = this.ClientRectangle.Height / 6;
 
 			// Left side
-			PaintState (g, 0, delta_y, delta_x, e.ClipRectangle.Height - delta_y, 
+			PaintState (g, 0, delta_y, delta_x, this.ClientRectangle.Height - delta_y, 
 						BorderLines.Left);
 
 			// Right side
-			PaintState (g, e.ClipRectangle.Width - delta_x, delta_y,
-						e.ClipRectangle.Width, e.ClipRectangle.Height - delta_y, 
+			PaintState (g, this.ClientRectangle.Width - delta_x, delta_y,
+						this.ClientRectangle.Width, this.ClientRectangle.Height - delta_y, 
 						BorderLines.Right);
 
 			// Top side
 			PaintState (g, delta_x, 0,
-						e.ClipRectangle.Width - delta_x, delta_y, 
+						this.ClientRectangle.Width - delta_x, delta_y, 
 						BorderLines.Top);
 
 			// Bottom Side
-			PaintState (g, delta_x, e.ClipRectangle.Height - delta_y, 
-						e.ClipRectangle.Width - delta_x, e.ClipRectangle.Height, 
+			PaintState (g, delta_x, this.ClientRectangle.Height - delta_y, 
+						this.ClientRectangle.Width - delta_x, this.ClientRectangle.Height, 
 						BorderLines.Bottom);
 
-			m_PaintRect.Width = e.ClipRectangle.Width - 2 * delta_x;
-			m_PaintRect.Height = e.ClipRectangle.Height - 2 * delta_y;
+			m_PaintRect.Width = this.ClientRectangle.Width - 2 * delta_x;
+			m_PaintRect.Height = this.ClientRectangle.Height - 2 * delta_y;
 			
 			if (m_PaintRect.IsEmpty == false) 
 			{

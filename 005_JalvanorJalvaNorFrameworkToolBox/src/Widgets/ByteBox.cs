@@ -2,8 +2,9 @@
  * Provides a text box that holds a single byte between Minimum and Maximum. Every text change,
  * typed or assigned, passes through OnTextChanged, which parses it with ParseTextAndSetValue.
  * Valid text updates m_Value and is remembered in m_OldText, while invalid text is replaced by
- * m_OldText. The Value, Text, Minimum and Maximum setters all lead into ValidateAndSetValue, which
- * throws on out-of-range input. Arrow keys step the value by Increment, and copy, paste and the
+ * m_OldText (a number below Minimum, which more digits may still bring into range, only when the
+ * focus leaves). The Value, Text, Minimum and Maximum setters all lead into ValidateAndSetValue,
+ * which throws on out-of-range input and raises ValueChanged when the value changes. Arrow keys step the value by Increment, and copy, paste and the
  * period key can be redirected to events instead of the normal text box behaviour.
  */
 using System;
@@ -333,6 +334,16 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 			return m_Value.ToString ();
 		}
 
+
+		protected override void Dispose (bool disposing)
+		{
+			if (disposing)
+			{
+				cmsMenue.Dispose ();
+			}
+			base.Dispose (disposing);
+		}
+
 		
 		
 		
@@ -432,8 +443,9 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 				// otherwise the current text goes to the clipboard.
 				ShortcutCopy (this, new EventArgs ());
 			}
-			else
+			else if (Text.Length > 0)
 			{
+				// The clipboard takes no empty text; a cleared box copies nothing.
 				Clipboard.SetText(Text);
 			}
 		}
@@ -460,17 +472,18 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 
 		protected override void OnKeyDown (KeyEventArgs e)
 		{
-			// Up and Down step the value and are marked handled. The period key raises
-			// ThreeDigitsEntered, the same event a completed three-digit entry raises.
+			// Up and Down step the value and, while InterceptArrowKeys is set, are marked handled.
+			// The period key raises ThreeDigitsEntered, the same event a completed three-digit
+			// entry raises.
 			if (e.KeyCode == Keys.Down)
 			{
 				DownButton ();
-				e.Handled = true;
+				e.Handled = m_InterceptArrowKeys;
 			}
 			else if (e.KeyCode == Keys.Up)
 			{
 				UpButton ();
-				e.Handled = true;
+				e.Handled = m_InterceptArrowKeys;
 			}
 			else if (e.KeyCode == Keys.OemPeriod)
 			{
@@ -532,6 +545,11 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 
 		protected override void OnLostFocus (EventArgs e)
 		{
+			// A number left below Minimum gives way to the last accepted text.
+			if (base.Text != m_OldText)
+			{
+				base.Text = m_OldText;
+			}
 			base.OnLostFocus (e);
 		}
 
@@ -601,8 +619,15 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 			}
 			else 
 			{
-				// Overwriting any invalid changes with the last saved value.
-				base.Text = m_OldText;
+				// A number below Minimum that is shorter than MaxLength may be the start of a valid
+				// one, e.g. "1" of "15" with Minimum 10: it stays, with m_Value unchanged, until
+				// the focus leaves.
+				byte tmpByte;
+				if (!(byte.TryParse (base.Text, System.Globalization.NumberStyles.None, null, out tmpByte) && tmpByte < m_Minimum && base.Text.Length < MaxLength))
+				{
+					// Overwriting any invalid changes with the last saved value.
+					base.Text = m_OldText;
+				}
 			}		
 		}
 		
@@ -656,7 +681,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 		/// <summary>
 		/// Throws ArgumentOutOfRangeException for an out-of-range value instead of returning false,
 		/// so success is true whenever the method returns. ParseTextAndSetValue catches the
-		/// exception to get a boolean result.
+		/// exception to get a boolean result. A new value raises ValueChanged.
 		/// </summary>
 		protected bool ValidateAndSetValue (byte Value) 
 		{
@@ -672,8 +697,13 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 				throw new ArgumentOutOfRangeException ("Value", Value, "The assigned value is less than the ByteBox.Minimum property value.");
 			}
 			
+			bool changed = (m_Value != Value);
 			m_Value = Value;
 			success = true;
+			if (changed)
+			{
+				OnValueChanged (new EventArgs ());
+			}
 			
 			return success;
 		}

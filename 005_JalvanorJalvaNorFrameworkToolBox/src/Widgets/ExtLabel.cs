@@ -154,9 +154,10 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
             // creator of brush objects
             // 
             this.m_BGBrush = new System.Drawing.SolidBrush(this.BackColor);
-            // Both solid brushes are created once here. The BackColor and ForeColor overrides
-            // afterwards change their Color in place, so painting picks up new colors without new
-            // brushes being made.
+            // Both solid brushes are created once here. The BackColor and ForeColor overrides and
+            // OnBackColorChanged / OnForeColorChanged, which also follow colors taken from the
+            // parent, afterwards change their Color in place, so painting picks up new colors
+            // without new brushes being made.
             this.m_FGBrush = new System.Drawing.SolidBrush(this.ForeColor);
             // The text format follows the default alignment from the start.
             this.TextAlign = this.m_TextAlign;
@@ -234,7 +235,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
         /// <summary>
         /// Gets or sets the start color of the controls background gradient.
         /// </summary>
-        [Localizable(true), DefaultValue(typeof(System.Drawing.Color),"DimGray"),
+        [Localizable(true), DefaultValue(typeof(System.Drawing.Color),"Gainsboro"),
         Description("Gets or sets the start color of the controls background gradient.")]
         public System.Drawing.Color GradientColor1
         {
@@ -341,6 +342,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
                 this.m_BorderColor = value;
                 // The new pen is built from the stored color and the stored width together, so it
                 // always matches the current pair of border settings.
+                this.m_BorderPen.Dispose();
                 this.m_BorderPen = new System.Drawing.Pen(this.m_BorderColor, this.m_BorderWidth);
                 this.Invalidate();
             }
@@ -362,6 +364,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
                 // The width also sets the half-width offset that _PaintBorders uses to pull the
                 // right and bottom lines inwards. Changing it therefore moves those lines as well
                 // as thickening them.
+                this.m_BorderPen.Dispose();
                 this.m_BorderPen = new System.Drawing.Pen(this.m_BorderColor, this.m_BorderWidth);
                 this.Invalidate();
             }
@@ -496,6 +499,41 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
         }
 
         // INHERITED VOID METHODS
+
+        /// <summary>
+        /// Inhertited void: Keeps the background brush in step with BackColor, also when it comes from the parent.
+        /// </summary>
+        /// <param name="e">Event object.</param>
+        protected override void OnBackColorChanged(EventArgs e)
+        {
+            this.m_BGBrush.Color = this.BackColor;
+            base.OnBackColorChanged(e);
+        }
+        /// <summary>
+        /// Inhertited void: Keeps the text brush in step with ForeColor, also when it comes from the parent.
+        /// </summary>
+        /// <param name="e">Event object.</param>
+        protected override void OnForeColorChanged(EventArgs e)
+        {
+            this.m_FGBrush.Color = this.ForeColor;
+            base.OnForeColorChanged(e);
+        }
+        /// <summary>
+        /// Inhertited void: Releases the brushes, the pen and the text format.
+        /// </summary>
+        /// <param name="disposing">True when called from Dispose().</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.ClearBGBrush();
+                this.m_BGBrush.Dispose();
+                this.m_FGBrush.Dispose();
+                this.m_BorderPen.Dispose();
+                this.m_TextFormat.Dispose();
+            }
+            base.Dispose(disposing);
+        }
 
         /// <summary>
         /// Inhertited void: Clears background brush and forces redraw.

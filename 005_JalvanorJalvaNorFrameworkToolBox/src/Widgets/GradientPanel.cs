@@ -35,8 +35,9 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 		private System.Drawing.Brush m_BaseBackground;
 	
 		/// <summary>
-		/// The BackColor setter keeps this brush in step with BackColor by recolouring it rather
-		/// than rebuilding it.
+		/// The BackColor setter and OnBackColorChanged, which also follows a back colour taken from
+		/// the parent, keep this brush in step with BackColor by recolouring it rather than
+		/// rebuilding it.
 		/// </summary>
 		private SolidBrush m_BGBrush;
 		
@@ -128,7 +129,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 
 		
 		[Localizable (true)]
-		[DefaultValue (typeof (Color),"DimGray")]
+		[DefaultValue (typeof (Color),"Gainsboro")]
 		public Color GradientColor1 
 		{
 			get 
@@ -178,6 +179,24 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
 				m_BaseBackground.Dispose ();
 				m_BaseBackground = null;
 			}
+		}
+		
+		
+		protected override void OnBackColorChanged (System.EventArgs e) 
+		{
+			m_BGBrush.Color = BackColor;
+			base.OnBackColorChanged (e);
+		}
+		
+		
+		protected override void Dispose (bool disposing) 
+		{
+			if (disposing)
+			{
+				ClearBGBrush ();
+				m_BGBrush.Dispose ();
+			}
+			base.Dispose (disposing);
 		}
 		
 		

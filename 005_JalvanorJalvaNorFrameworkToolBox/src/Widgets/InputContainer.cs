@@ -27,6 +27,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
                 Controls.Add(m_GUI);
                 m_GUI.Location = new System.Drawing.Point(0, 0);
                 m_GUI.Dock = DockStyle.Fill;
+                m_GUI.BringToFront();   // docked last, it fills the room that the button panel leaves
                 m_GUI.Visible = true;
 
                 // set tabstop
@@ -76,7 +77,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
                 else
                     result = m_Instance.ShowDialog();
             }
-            catch (Exception ) {}
+            catch (Exception ) { result = DialogResult.Abort; }   // a failure is no plain dismissal
             finally
             {
                 if ( m_Instance != null )
@@ -127,7 +128,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
                 else
                     result = m_Instance.ShowDialog();
             }
-            catch (Exception ) { }
+            catch (Exception ) { result = DialogResult.Abort; }   // a failure is no plain dismissal
             finally
             {
                 if (m_Instance != null)

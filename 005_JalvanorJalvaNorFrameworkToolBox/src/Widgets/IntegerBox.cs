@@ -2,9 +2,11 @@
  * Limits a single-line text box to one whole number between Minimum and Maximum and keeps the
  * shown text and the integer m_Value in step. Every text change goes through OnTextChanged, which
  * parses with ParseTextAndSetValue and ValidateAndSetValue and writes back the last accepted text,
- * kept in m_OldText, if the new text fails. The Value setter and the arrow keys work the other way
- * round: they validate the integer first and then write its string to the base text. MaxLength and
- * MaxNumberOfDigits are set together, keeping one character for a sign.
+ * kept in m_OldText, if the new text fails (a number below Minimum, which more digits may still
+ * bring into range, only when the focus leaves). A new value raises ValueChanged. The Value setter
+ * and the arrow keys work the other way round: they validate the integer first and then write its
+ * string to the base text. MaxLength and MaxNumberOfDigits are set together, keeping one
+ * character for a sign.
  */
 using System;
 using System.ComponentModel;
@@ -203,8 +205,8 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
         public bool InterceptArrowKeys
         {
             get{ return m_InterceptArrowKeys; }
-            // When false, DownButton and UpButton return at once, yet OnKeyDown still marks the Up
-            // and Down keys as handled.
+            // When false, DownButton and UpButton return at once and OnKeyDown leaves the Up and
+            // Down keys to the text box.
             set{ m_InterceptArrowKeys = value; }
         }
 
@@ -337,10 +339,10 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
             }
             // A step below Minimum is refused whole, not clamped. With Minimum 0, Value 3 and
             // Increment 5, the candidate -2 fails and Value stays 3.
-            int candidate = (m_Value - m_Increment);
+            long candidate = ((long)m_Value - m_Increment);
             if (candidate >= m_Minimum)
             {
-                Value = candidate;
+                Value = (int)candidate;
             }
         }
         /// <summary>
@@ -354,10 +356,10 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
             }
             // A step above Maximum is also refused rather than clamped. With Maximum 100, Value 98
             // and Increment 5, the candidate 103 fails and Value stays 98.
-            int candidate = m_Value + m_Increment;
+            long candidate = (long)m_Value + m_Increment;
             if (candidate <= m_Maximum)
             {
-                Value = candidate;
+                Value = (int)candidate;
             }
         }
         /// <summary>
@@ -369,6 +371,18 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
             // Returns the validated integer, not base.Text, so a typed sign or leading zeros are
             // left out: "+05" gives "5".
             return m_Value.ToString();
+        }
+
+        /// <summary>
+        /// Disposes the context menu with the box.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.cmsMenue.Dispose();
+            }
+            base.Dispose(disposing);
         }
         #endregion
         #region IntegerBox Private Methods
@@ -510,19 +524,19 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
         /// </remarks>
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            // Up and Down step the value through UpButton and DownButton and are always marked
-            // handled. Ctrl+C and Ctrl+V are only taken over when a subscriber exists, and Ctrl+X
-            // is marked handled. Every branch then calls the base, so KeyDown subscribers still
+            // Up and Down step the value through UpButton and DownButton and are marked handled
+            // while InterceptArrowKeys is set. Ctrl+C and Ctrl+V are only taken over when a
+            // subscriber exists, and Ctrl+X is marked handled. Every branch then calls the base, so KeyDown subscribers still
             // see the key.
             if (e.KeyCode == Keys.Down)
             {
                 this.DownButton();
-                e.Handled = true;
+                e.Handled = m_InterceptArrowKeys;
             }
             else if (e.KeyCode == Keys.Up)
             {
                 this.UpButton();
-                e.Handled = true;
+                e.Handled = m_InterceptArrowKeys;
             }
             else if (e.Control && e.KeyCode == Keys.C && ShortcutCopy != null)
             {
@@ -568,6 +582,11 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
         /// <param name="e">Event data.</param>
         protected override void OnLostFocus(EventArgs e)
         {
+            // A number left below Minimum gives way to the last accepted text.
+            if (base.Text != this.m_OldText)
+            {
+                base.Text = this.m_OldText;
+            }
             base.OnLostFocus(e); 
         }
 
@@ -648,14 +667,22 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
             }
             else
             {
-                base.Text = this.m_OldText;
+                // A number from 0 up below Minimum with fewer than MaxNumberOfDigits digits may be
+                // the start of a valid one, e.g. "1" of "15" with Minimum 10: it stays, with
+                // m_Value unchanged, until the focus leaves.
+                int candidate;
+                if (!(System.Int32.TryParse(Text, System.Globalization.NumberStyles.AllowLeadingSign, null, out candidate)
+                    && candidate >= 0 && candidate < m_Minimum && candidate.ToString().Length < this.MaxNumberOfDigits))
+                {
+                    base.Text = this.m_OldText;
+                }
             }
         }
 
         /// <summary>
         /// Parses the input string Text, validates and assigns it to m_Value. 
         /// If Text represents an invalid number, m_Value stays unchanged.
-        /// Method doesn't fire the ValueChanged event.
+        /// ValidateAndSetValue fires the ValueChanged event for a new value.
         /// </summary>
         /// <param name="Text">Input string</param>
         /// <returns>True if successful, false otherwise.</returns>
@@ -687,7 +714,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
         }
 
         /// <summary>
-        /// Validates and assigns the input value to m_Value.
+        /// Validates and assigns the input value to m_Value; a new value raises ValueChanged.
         /// </summary>
         /// <param name="Value">Input integer.</param>
         /// <returns>Success value.</returns>
@@ -709,8 +736,13 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
             {
                 throw new System.ArgumentOutOfRangeException("Value", Value, "The assigned value is less than the IntegerBox.Minimum property value.");
             }            
+            bool changed = (m_Value != Value);
             m_Value = Value;
             succeeded = true;
+            if (changed)
+            {
+                OnValueChanged(new EventArgs());
+            }
             return succeeded;
         }
 
