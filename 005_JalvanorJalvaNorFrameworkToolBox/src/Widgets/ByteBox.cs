@@ -4,8 +4,9 @@
  * Valid text updates m_Value and is remembered in m_OldText, while invalid text is replaced by
  * m_OldText (a number below Minimum, which more digits may still bring into range, only when the
  * focus leaves). The Value, Text, Minimum and Maximum setters all lead into ValidateAndSetValue,
- * which throws on out-of-range input and raises ValueChanged when the value changes. Arrow keys step the value by Increment, and copy, paste and the
- * period key can be redirected to events instead of the normal text box behaviour.
+ * which throws on out-of-range input and raises ValueChanged when the value changes. Arrow keys
+ * step the value by Increment, and copy, paste and the period key can be redirected to events
+ * instead of the normal text box behaviour.
  */
 using System;
 using System.Collections.Generic;
