@@ -44,6 +44,18 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             return null;
         }
 
+        /// <summary>The innermost control that a mouse click on Target's centre reaches, from Dialog down.</summary>
+        public static Control At(Control Dialog, Control Target)
+        {
+            Point point = Target.PointToScreen(new Point(Target.Width / 2, Target.Height / 2));
+            Control hit = Dialog;
+            for (Control child = hit; child != null; child = hit.GetChildAtPoint(hit.PointToClient(point)))
+            {
+                hit = child;
+            }
+            return hit;
+        }
+
         /// <summary>Types a file name into a file dialog (if given) and clicks one of its buttons.</summary>
         public static void Click(string Button, string FileName)
         {
@@ -509,17 +521,18 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Form shown = null;
             string[] texts = null;
             int[] bottoms = null;
+            Button ok = null;
+            Control clicked = null;
             Dialogs.WhenShown(delegate(Form dialog)
             {
                 shown = dialog;
                 page = Dialogs.Find<NamePage>(dialog, p => true);
                 page.Rename("Renamed");
-                texts = new[] { dialog.Text, Dialogs.Find<Button>(dialog, b => b.TabIndex == 1).Text, Dialogs.Find<Button>(dialog, b => b.TabIndex == 2).Text };
-                // The page fills the room above the buttons. (Mono docks the children of a form that
-                // sizes itself only once it does not, so the test turns that off.)
-                dialog.AutoSize = false;
-                dialog.PerformLayout();
+                ok = Dialogs.Find<Button>(dialog, b => b.TabIndex == 1);
+                texts = new[] { dialog.Text, ok.Text, Dialogs.Find<Button>(dialog, b => b.TabIndex == 2).Text };
+                // The page lies above the buttons, whole, and a click on OK reaches OK.
                 bottoms = new[] { Dialogs.Find<Panel>(dialog, b => b.Dock == DockStyle.Bottom).Top, page.Bottom };
+                clicked = Dialogs.At(dialog, ok);
                 page.Accept = false;
                 page.Confirm();
                 page.Accept = true;
@@ -532,6 +545,7 @@ namespace Jalvanor.JalvaNor.Framework.Tests
             Assert.Same(page, result);
             Assert.Equal(new[] { "Renamed", "Take", "Drop" }, texts);
             Assert.Equal(bottoms[0], bottoms[1]);
+            Assert.Same(ok, clicked);
             Assert.NotNull(shown.Icon);
             Assert.Equal(2, result.Confirms);
         }

@@ -26,8 +26,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
             {
                 Controls.Add(m_GUI);
                 m_GUI.Location = new System.Drawing.Point(0, 0);
-                m_GUI.Dock = DockStyle.Fill;
-                m_GUI.BringToFront();   // docked last, it fills the room that the button panel leaves
+                m_GUI.Dock = DockStyle.Top;   // keeps its height above the button panel, which the dialog's AutoSize adds
                 m_GUI.Visible = true;
 
                 // set tabstop
