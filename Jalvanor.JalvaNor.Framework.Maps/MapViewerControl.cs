@@ -10,7 +10,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
     public class MapViewerControl : Control, IMapViewerControl, INotifyPropertyChanged
     {
 
-        private IMapDrawerBase m_TileserverDrawer;
+        private IMapDrawerBase m_MapDrawer;
         private MapTileManagerBase m_MapTileManager;
         private Cursor m_MouseCursor = Cursors.Default;
 
@@ -60,10 +60,10 @@ namespace Jalvanor.JalvaNor.Framework.Maps
             this.m_CopyrightFormat.LineAlignment = StringAlignment.Center;
             this.m_CopyrightFormat.Alignment = StringAlignment.Far;
 
-            this.m_TileserverDrawer = new MapDrawerSlippy();
-            this.m_TileserverDrawer.PropertyChanged += this.m_TilesDrawer_PropertyChanged;
-            this.m_TileserverDrawer.OnRedraw += this.m_MapDrawer_OnRedraw;
-            this.m_TileserverDrawer.OnBusyChanged += this.m_MapDrawer_OnBusyChanged;
+            this.m_MapDrawer = new MapDrawerSlippy();
+            this.m_MapDrawer.PropertyChanged += this.m_MapDrawer_PropertyChanged;
+            this.m_MapDrawer.OnRedraw += this.m_MapDrawer_OnRedraw;
+            this.m_MapDrawer.OnBusyChanged += this.m_MapDrawer_OnBusyChanged;
         }
 
         #region Properties
@@ -97,7 +97,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.GridVisible;
+                return this.m_MapDrawer.GridVisible;
             }
 
             set
@@ -107,7 +107,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     return;
                 }
 
-                this.m_TileserverDrawer.GridVisible = value;
+                this.m_MapDrawer.GridVisible = value;
                 this.Invalidate();
             }
         }
@@ -116,7 +116,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.SelectionVisible;
+                return this.m_MapDrawer.SelectionVisible;
             }
 
             set
@@ -126,7 +126,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     return;
                 }
 
-                this.m_TileserverDrawer.SelectionVisible = value;
+                this.m_MapDrawer.SelectionVisible = value;
                 this.Invalidate();
             }
         }
@@ -227,7 +227,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     return;
                 }
 
-                this.m_TileserverDrawer.BackColor = value;
+                this.m_MapDrawer.BackColor = value;
                 this.Invalidate();
             }
         }
@@ -250,7 +250,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.SelectionColor;
+                return this.m_MapDrawer.SelectionColor;
             }
 
             set
@@ -260,7 +260,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     return;
                 }
 
-                this.m_TileserverDrawer.SelectionColor = value;
+                this.m_MapDrawer.SelectionColor = value;
                 this.Invalidate();
             }
         }
@@ -269,7 +269,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.PreSelectionColor;
+                return this.m_MapDrawer.PreSelectionColor;
             }
 
             set
@@ -279,7 +279,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     return;
                 }
 
-                this.m_TileserverDrawer.PreSelectionColor = value;
+                this.m_MapDrawer.PreSelectionColor = value;
                 this.Invalidate();
             }
         }
@@ -291,7 +291,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.BoundingBox;
+                return this.m_MapDrawer.BoundingBox;
             }
 
             set
@@ -301,9 +301,9 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     return;
                 }
 
-                if (!this.m_TileserverDrawer.BoundingBox.Equals(value))
+                if (!this.m_MapDrawer.BoundingBox.Equals(value))
                 {
-                    this.m_TileserverDrawer.BoundingBox = value;
+                    this.m_MapDrawer.BoundingBox = value;
                     this.OnPropertyChanged("BoundingBox");
                 }
             }
@@ -316,7 +316,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.CenterCoordinate;
+                return this.m_MapDrawer.CenterCoordinate;
             }
 
             set
@@ -326,9 +326,9 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     return;
                 }
 
-                if (!this.m_TileserverDrawer.CenterCoordinate.Equals(value))
+                if (!this.m_MapDrawer.CenterCoordinate.Equals(value))
                 {
-                    this.m_TileserverDrawer.CenterCoordinate = value;
+                    this.m_MapDrawer.CenterCoordinate = value;
                     this.OnPropertyChanged("CenterCoordinate");
                 }
             }
@@ -341,7 +341,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.Selection;
+                return this.m_MapDrawer.Selection;
             }
 
             set
@@ -351,9 +351,9 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     return;
                 }
 
-                if (!this.m_TileserverDrawer.Selection.Equals(value))
+                if (!this.m_MapDrawer.Selection.Equals(value))
                 {
-                    this.m_TileserverDrawer.Selection = value;
+                    this.m_MapDrawer.Selection = value;
                 }
             }
         }
@@ -364,7 +364,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.ZoomValue;
+                return this.m_MapDrawer.ZoomValue;
             }
 
             set
@@ -376,7 +376,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
                 if (!this.ZoomValue.Equals(value))
                 {
-                    this.m_TileserverDrawer.ZoomValue = value;
+                    this.m_MapDrawer.ZoomValue = value;
                     this.Invalidate();
                     this.OnPropertyChanged("ZoomValue");
                 }
@@ -389,7 +389,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.MinZoomValue;
+                return this.m_MapDrawer.MinZoomValue;
             }
         }
 
@@ -399,7 +399,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.MaxZoomValue;
+                return this.m_MapDrawer.MaxZoomValue;
             }
         }
 
@@ -409,7 +409,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.MetersPerXPixel;
+                return this.m_MapDrawer.MetersPerXPixel;
             }
         }
 
@@ -419,7 +419,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.MetersPerYPixel;
+                return this.m_MapDrawer.MetersPerYPixel;
             }
         }
 
@@ -434,9 +434,9 @@ namespace Jalvanor.JalvaNor.Framework.Maps
             set
             {
                 this.m_MapTileManager = value;
-                if (this.m_TileserverDrawer != null)
+                if (this.m_MapDrawer != null)
                 {
-                    this.m_TileserverDrawer.MapTileManager = value;
+                    this.m_MapDrawer.MapTileManager = value;
                 }
             }
         }
@@ -447,7 +447,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             get
             {
-                return this.m_TileserverDrawer.CopyrightInformation;
+                return this.m_MapDrawer.CopyrightInformation;
             }
         }
 
@@ -479,7 +479,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     return;
                 }
 
-                this.m_TileserverDrawer.MsgSelectionChangingTitle = value;
+                this.m_MapDrawer.MsgSelectionChangingTitle = value;
             }
         }
 
@@ -495,7 +495,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     return;
                 }
 
-                this.m_TileserverDrawer.MsgSelectionChanging = value;
+                this.m_MapDrawer.MsgSelectionChanging = value;
             }
         }
         #endregion
@@ -508,7 +508,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return;
             }
 
-            this.m_TileserverDrawer.SuspendUpdate();
+            this.m_MapDrawer.SuspendUpdate();
         }
 
         public void ResumeDrawerUpdate(bool Update)
@@ -518,7 +518,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return;
             }
 
-            this.m_TileserverDrawer.ResumeUpdate(Update);
+            this.m_MapDrawer.ResumeUpdate(Update);
         }
 
         public bool SetMapDrawer(IMapDrawerBase MapDrawer, bool CopyParameters)
@@ -528,28 +528,28 @@ namespace Jalvanor.JalvaNor.Framework.Maps
             {
                 MapDrawer.MapTileManager = this.m_MapTileManager;
                 MapDrawer.OnSizeChanged(this.Size);
-                if (this.m_TileserverDrawer != null & CopyParameters)
+                if (this.m_MapDrawer != null & CopyParameters)
                 {
-                    MapDrawer.BackColor = this.m_TileserverDrawer.BackColor;
-                    MapDrawer.BoundingBox = this.m_TileserverDrawer.BoundingBox;
-                    MapDrawer.GridVisible = this.m_TileserverDrawer.GridVisible;
-                    MapDrawer.Selection = this.m_TileserverDrawer.Selection;
-                    MapDrawer.SelectionColor = this.m_TileserverDrawer.SelectionColor;
-                    MapDrawer.SelectionVisible = this.m_TileserverDrawer.SelectionVisible;
-                    MapDrawer.ZoomValue = this.m_TileserverDrawer.ZoomValue;
+                    MapDrawer.BackColor = this.m_MapDrawer.BackColor;
+                    MapDrawer.BoundingBox = this.m_MapDrawer.BoundingBox;
+                    MapDrawer.GridVisible = this.m_MapDrawer.GridVisible;
+                    MapDrawer.Selection = this.m_MapDrawer.Selection;
+                    MapDrawer.SelectionColor = this.m_MapDrawer.SelectionColor;
+                    MapDrawer.SelectionVisible = this.m_MapDrawer.SelectionVisible;
+                    MapDrawer.ZoomValue = this.m_MapDrawer.ZoomValue;
                 }
 
-                if (this.m_TileserverDrawer != null)
+                if (this.m_MapDrawer != null)
                 {
-                    this.m_TileserverDrawer.PropertyChanged -= this.m_TilesDrawer_PropertyChanged;
-                    this.m_TileserverDrawer.OnRedraw -= this.m_MapDrawer_OnRedraw;
-                    this.m_TileserverDrawer.OnBusyChanged -= this.m_MapDrawer_OnBusyChanged;
+                    this.m_MapDrawer.PropertyChanged -= this.m_MapDrawer_PropertyChanged;
+                    this.m_MapDrawer.OnRedraw -= this.m_MapDrawer_OnRedraw;
+                    this.m_MapDrawer.OnBusyChanged -= this.m_MapDrawer_OnBusyChanged;
                 }
 
-                this.m_TileserverDrawer = MapDrawer;
-                this.m_TileserverDrawer.PropertyChanged += this.m_TilesDrawer_PropertyChanged;
-                this.m_TileserverDrawer.OnRedraw += this.m_MapDrawer_OnRedraw;
-                this.m_TileserverDrawer.OnBusyChanged += this.m_MapDrawer_OnBusyChanged;
+                this.m_MapDrawer = MapDrawer;
+                this.m_MapDrawer.PropertyChanged += this.m_MapDrawer_PropertyChanged;
+                this.m_MapDrawer.OnRedraw += this.m_MapDrawer_OnRedraw;
+                this.m_MapDrawer.OnBusyChanged += this.m_MapDrawer_OnBusyChanged;
                 result = true;
             }
             catch (Exception)
@@ -566,7 +566,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return false;
             }
 
-            Boolean result = this.m_TileserverDrawer.FreeStart();
+            Boolean result = this.m_MapDrawer.FreeStart();
             this.Invalidate();
             return result;
         }
@@ -578,7 +578,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return false;
             }
 
-            Boolean result = this.m_TileserverDrawer.SetCenterCoordinate(CenterCoordinate);
+            Boolean result = this.m_MapDrawer.SetCenterCoordinate(CenterCoordinate);
             this.Invalidate();
             return result;
         }
@@ -590,7 +590,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return false;
             }
 
-            Boolean result = this.m_TileserverDrawer.SetCenterCoordinate(CenterCoordinate, ZoomValue);
+            Boolean result = this.m_MapDrawer.SetCenterCoordinate(CenterCoordinate, ZoomValue);
             this.Invalidate();
             return result;
         }
@@ -602,7 +602,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return false;
             }
 
-            Boolean result = this.m_TileserverDrawer.SetCenterCoordinate(CenterCoordinate, MinWidth, MinHeight);
+            Boolean result = this.m_MapDrawer.SetCenterCoordinate(CenterCoordinate, MinWidth, MinHeight);
             this.Invalidate();
             return result;
         }
@@ -615,7 +615,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return false;
             }
 
-            return this.m_TileserverDrawer.GetPixelPointInMercator(PixelXY, out MercatorCoordinate);
+            return this.m_MapDrawer.GetPixelPointInMercator(PixelXY, out MercatorCoordinate);
         }
 
         public bool ValidatePoint(Point PointToValidate)
@@ -625,7 +625,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return false;
             }
 
-            return this.m_TileserverDrawer.ValidatePoint(PointToValidate);
+            return this.m_MapDrawer.ValidatePoint(PointToValidate);
         }
 
         public bool GetValidMapArea(out Rectangle Rect)
@@ -636,7 +636,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return false;
             }
 
-            return this.m_TileserverDrawer.GetValidMapArea(out Rect);
+            return this.m_MapDrawer.GetValidMapArea(out Rect);
         }
 
         public bool CalcCurserCoordinate(Point MouseCursor, out PointD MouseCoordinate)
@@ -669,7 +669,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return false;
             }
 
-            Boolean result = this.m_TileserverDrawer.PanViewPixels(DeltaXPixel, DeltaYPixel);
+            Boolean result = this.m_MapDrawer.PanViewPixels(DeltaXPixel, DeltaYPixel);
             this.Invalidate();
             return result;
         }
@@ -681,7 +681,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return false;
             }
 
-            Boolean result = this.m_TileserverDrawer.PanViewSteps(StepX, StepY);
+            Boolean result = this.m_MapDrawer.PanViewSteps(StepX, StepY);
             this.Invalidate();
             return result;
         }
@@ -693,7 +693,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return false;
             }
 
-            Boolean result = this.m_TileserverDrawer.ZoomInOut(Steps);
+            Boolean result = this.m_MapDrawer.ZoomInOut(Steps);
             this.Invalidate();
             return result;
         }
@@ -705,7 +705,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return false;
             }
 
-            Boolean result = this.m_TileserverDrawer.Requery();
+            Boolean result = this.m_MapDrawer.Requery();
             this.Invalidate();
             return result;
         }
@@ -717,16 +717,16 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return;
             }
 
-            this.m_TileserverDrawer.ClearSelection();
+            this.m_MapDrawer.ClearSelection();
         }
         private bool IsReady()
         {
-            return this.m_TileserverDrawer != null;
+            return this.m_MapDrawer != null;
         }
 
         #endregion
 
-        private void m_TilesDrawer_PropertyChanged(Object sender, PropertyChangedEventArgs e)
+        private void m_MapDrawer_PropertyChanged(Object sender, PropertyChangedEventArgs e)
         {
             this.OnPropertyChanged(e.PropertyName);
         }
@@ -758,7 +758,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 return;
             }
 
-            this.m_TileserverDrawer.OnSizeChanged(this.Size);
+            this.m_MapDrawer.OnSizeChanged(this.Size);
         }
 
         protected override void Dispose(bool disposing)
@@ -944,7 +944,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 }
 
                 g = Graphics.FromImage(this.m_FGBuffer);
-                this.m_TileserverDrawer.DrawMap(g);
+                this.m_MapDrawer.DrawMap(g);
 
                 if (this.m_bCrosshairsVisible)
                 {
@@ -986,7 +986,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
             try
             {
-                this.m_TileserverDrawer.MouseDown(e, this.m_CurrentMouseFunction);
+                this.m_MapDrawer.MouseDown(e, this.m_CurrentMouseFunction);
             }
             catch (Exception)
             {
@@ -1003,7 +1003,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
             try
             {
-                this.m_TileserverDrawer.MouseUp(e);
+                this.m_MapDrawer.MouseUp(e);
             }
             catch (Exception)
             {
@@ -1019,7 +1019,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
             }
             try
             {
-                this.m_TileserverDrawer.MouseMove(e);
+                this.m_MapDrawer.MouseMove(e);
 
             }
             catch (Exception)
@@ -1037,7 +1037,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
             try
             {
-                this.m_TileserverDrawer.MouseLeave(e);
+                this.m_MapDrawer.MouseLeave(e);
             }
             catch (Exception)
             {
@@ -1067,7 +1067,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
             try
             {
-                this.m_TileserverDrawer.MouseWheel(e);
+                this.m_MapDrawer.MouseWheel(e);
             }
             catch (Exception)
             {
