@@ -35,7 +35,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
         private SolidBrush m_ScaleBrush = new SolidBrush(Color.Black);
         private SolidBrush m_ScaleBackBrush = new SolidBrush(Color.FromArgb(20, 0, 0, 0));
-        private Pen m_ScalePan = new Pen(Color.Black);
+        private Pen m_ScalePen = new Pen(Color.Black);
         private StringFormat m_ScaleFormat = new StringFormat();
         private Rectangle m_ScaleRect;
 
@@ -46,7 +46,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         private SolidBrush m_CopyrightBrush = new SolidBrush(Color.Black);
         private SolidBrush m_CopyrightBackBrush = new SolidBrush(Color.FromArgb(30, 0, 0, 0));
         private StringFormat m_CopyrightFormat = new StringFormat();
-        private Rectangle m_CopyrightRectRect;
+        private Rectangle m_CopyrightRect;
         private int m_CopyrightHeight = 30;
 
         private Bitmap m_FGBuffer;
@@ -768,7 +768,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 this.m_CrosshairsPen.Dispose();
                 this.m_ScaleBrush.Dispose();
                 this.m_ScaleBackBrush.Dispose();
-                this.m_ScalePan.Dispose();
+                this.m_ScalePen.Dispose();
                 this.m_ScaleFormat.Dispose();
                 this.m_CopyrightBrush.Dispose();
                 this.m_CopyrightBackBrush.Dispose();
@@ -818,12 +818,12 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             try
             {
-                this.m_CopyrightRectRect.X = this.m_ScaleMaxWidth + 20;
-                this.m_CopyrightRectRect.Y = this.Height - this.m_CopyrightHeight;
-                this.m_CopyrightRectRect.Width = this.Width - this.m_CopyrightRectRect.X - 5;
-                this.m_CopyrightRectRect.Height = this.m_CopyrightHeight;
+                this.m_CopyrightRect.X = this.m_ScaleMaxWidth + 20;
+                this.m_CopyrightRect.Y = this.Height - this.m_CopyrightHeight;
+                this.m_CopyrightRect.Width = this.Width - this.m_CopyrightRect.X - 5;
+                this.m_CopyrightRect.Height = this.m_CopyrightHeight;
 
-                if (!this.m_CopyrightRectRect.IsEmpty)
+                if (!this.m_CopyrightRect.IsEmpty)
                 {
                     String copyright = this.CopyrightInformation.Replace("\r", "").Replace("\n", "");
                     if (String.IsNullOrEmpty(copyright))
@@ -833,7 +833,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
                     if (!String.IsNullOrEmpty(copyright))
                     {
-                        g.DrawString(copyright, this.Font, this.m_CopyrightBrush, this.m_CopyrightRectRect, this.m_CopyrightFormat);
+                        g.DrawString(copyright, this.Font, this.m_CopyrightBrush, this.m_CopyrightRect, this.m_CopyrightFormat);
                     }
                 }
             }
@@ -863,13 +863,13 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 {
                     if (mpx != 0)
                     {
-                        Double mercY = Tools.MercYToGeoLat(mercCenterCord.Y);
-                        Double factor = Math.Cos(mercY * Tools.rdPiDivBy180);
+                        Double latitude = Tools.MercYToGeoLat(mercCenterCord.Y);
+                        Double factor = Math.Cos(latitude * Tools.rdPiDivBy180);
 
                         Double max = mpx * factor * Convert.ToDouble(this.m_ScaleMaxWidth);
 
                         Double ten = 1;
-                        Double option = 1;
+                        Double magnitudeFactor = 1;
                         Double divider = 1;
                         Double moduleFactor = 0;
                         if (max > 0)
@@ -888,11 +888,11 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
                         if (moduleFactor > 0)
                         {
-                            option = 1 / Math.Pow(10, moduleFactor);
+                            magnitudeFactor = 1 / Math.Pow(10, moduleFactor);
                         }
 
-                        Double home = (Math.Floor(max * option) * ten);
-                        max = home * divider;
+                        Double scaleValue = (Math.Floor(max * magnitudeFactor) * ten);
+                        max = scaleValue * divider;
                         if (factor != 0)
                         {
                             max /= factor;
@@ -902,11 +902,11 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
                         if (!this.m_ScaleRect.IsEmpty)
                         {
-                            scaleText = home.ToString() + unit;
+                            scaleText = scaleValue.ToString() + unit;
 
-                            g.DrawLine(this.m_ScalePan, this.m_ScaleRect.Left, this.m_ScaleRect.Top, this.m_ScaleRect.Left, this.m_ScaleRect.Bottom);
-                            g.DrawLine(this.m_ScalePan, this.m_ScaleRect.Left, mid, this.m_ScaleRect.Right, mid);
-                            g.DrawLine(this.m_ScalePan, this.m_ScaleRect.Right, this.m_ScaleRect.Top, this.m_ScaleRect.Right, this.m_ScaleRect.Bottom);
+                            g.DrawLine(this.m_ScalePen, this.m_ScaleRect.Left, this.m_ScaleRect.Top, this.m_ScaleRect.Left, this.m_ScaleRect.Bottom);
+                            g.DrawLine(this.m_ScalePen, this.m_ScaleRect.Left, mid, this.m_ScaleRect.Right, mid);
+                            g.DrawLine(this.m_ScalePen, this.m_ScaleRect.Right, this.m_ScaleRect.Top, this.m_ScaleRect.Right, this.m_ScaleRect.Bottom);
 
                             this.m_ScaleRect.Height /= 2;
 
