@@ -558,7 +558,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                                 {
                                     mt.Data = new Bitmap(TileSize.Width, TileSize.Height);
                                     GraphicsTile = Graphics.FromImage(mt.Data);
-                                    GraphicsTile.FillRectangle(Brushes.DarkGray, 0, 0, 256, 256);
+                                    GraphicsTile.FillRectangle(Brushes.DarkGray, 0, 0, TileSize.Width, TileSize.Height);
                                     //Sollte Speicherkritisch sein wegen Repaint-Ereignis und Timings-Geschwindigkeit
                                     GraphicsTile.DrawString("ZI:" + mt.Zoom.ToString(), fontTiles, Brushes.Black, 2, 64);
                                     GraphicsTile.DrawString("XI: " + mt.TileIndex.X.ToString(), fontTiles, Brushes.Black, 2, 128);
@@ -659,7 +659,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         #region public - defined methods
         public static double CalcMaxTile(int nZoomLevel)
         {
-            return Math.Pow(2, (double)nZoomLevel);
+            return Math.Pow(2, nZoomLevel);
         }   //CalcMaxTile
 
         /// <summary>
@@ -680,7 +680,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
             try
             {
                 //Maximaler Kachelindex pro Ebene entsprechend ZoomLevel
-                int nMaxTile = System.Convert.ToInt32(Math.Pow(2, (double)nZoomLevel));
+                int nMaxTile = System.Convert.ToInt32(Math.Pow(2, nZoomLevel));
                 int nMaxTileIndex = nMaxTile - 1;
                 //Mittlerer Ebenenwert
                 int nTileAxisOffset = nMaxTile / 2;
@@ -688,7 +688,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                 {
                     nTileAxisOffset = 0;
                 }
-                double rdMapsize = 40075016.68557849 / System.Convert.ToDouble(nMaxTile);
+                double rdMapsize = Tools.rdEarthCircumference / System.Convert.ToDouble(nMaxTile);
                 //40075016.68557849 = 6378137 * 2π Länge des Kartenumfangs in Metern
 
                 RectD rdRectDMercator = new RectD(RectDMercator);       //zur Sicherheit neues Objekt erstellen
@@ -754,7 +754,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
         {
             bool bLeft = true;
             rdMaxTile = CalcMaxTile(nZoomLevel);
-            return CalcStartTileIndexXY(bLeft, (double)rdMaxTile, rdMercatorLeft, rdMercatorTop, ref nStartTileIndexX, ref nStartTileIndexY, ref nPixelOffsetLeft, ref nPixelOffsetTop);
+            return CalcStartTileIndexXY(bLeft, rdMaxTile, rdMercatorLeft, rdMercatorTop, ref nStartTileIndexX, ref nStartTileIndexY, ref nPixelOffsetLeft, ref nPixelOffsetTop);
         }
 
         /// <summary>
@@ -779,7 +779,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
                 //rdMerkatorLeft importiert X - Wert
                 //Zur Basis wird die Mittellinie des Kartensatzes genommen
-                rdTileX = rdMercatorLeft * 2.495320233665337E-08 + 0.5;
+                rdTileX = rdMercatorLeft * Tools.m_rd1_EarthCircum + 0.5;
 
                 //Umrechung zur Kartengröße
                 rdTileX = rdTileX * TileSize.Width * rdMaxTile;
@@ -804,7 +804,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
 
                 //rdMerkatorLeft importiert Y - Wert
                 //Zur Basis wird die Mittellinie des Kartensatzes genommen
-                rdTileX = 0.50 - rdMercatorTop * 2.495320233665337E-08;
+                rdTileX = 0.50 - rdMercatorTop * Tools.m_rd1_EarthCircum;
 
                 //Umrechung zur Kartengröße
                 rdTileX = rdTileX * TileSize.Width * rdMaxTile;
@@ -875,7 +875,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     }
                     else
                     {
-                        nMaxTileIndex = System.Convert.ToInt64(Math.Pow(2, (double)i));
+                        nMaxTileIndex = System.Convert.ToInt64(Math.Pow(2, i));
                         nDiffTileXIndex = (1 + (nMaxTileIndex - nLeftTileXIndex) + nRightTileXIndex);
                     }
                     
@@ -926,7 +926,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     {
                         nLoopStates = 2;
                         nColumnBegin = nLeftTileXIndex;
-                        nColumnEnd = System.Convert.ToInt32(Math.Pow(2, (double)nZoomLevel)) - 1;
+                        nColumnEnd = System.Convert.ToInt32(Math.Pow(2, nZoomLevel)) - 1;
                     }
 
                     for (int i = 0; i < nLoopStates; i++)
@@ -1001,7 +1001,7 @@ namespace Jalvanor.JalvaNor.Framework.Maps
                     {
                         nLoopStates = 2;
                         nColumnBegin = nLeftTileXIndex;
-                        nColumnEnd = System.Convert.ToInt32(Math.Pow(2, (double)nZoomLevel)) - 1;
+                        nColumnEnd = System.Convert.ToInt32(Math.Pow(2, nZoomLevel)) - 1;
                     }
 
                     for (int i = 0; i < nLoopStates; i++)
