@@ -12,7 +12,7 @@ namespace Jalvanor.JalvaNor.Framework.MapServices {
 
     private WebProxy m_WebProxy;
     private string UrlSep = "/";
-    private HttpRequestCachePolicy m_NoCachePolicy = new HttpRequestCachePolicy(HttpRequestCacheLevel.CacheIfAvailable);
+    private HttpRequestCachePolicy m_CachePolicy = new HttpRequestCachePolicy(HttpRequestCacheLevel.CacheIfAvailable);
 
     public MapTileServiceSlippy() {
     }
@@ -79,7 +79,7 @@ namespace Jalvanor.JalvaNor.Framework.MapServices {
         
         // Creates a request for the WebRequest object.
         xRequest = (HttpWebRequest)WebRequest.Create(Address);
-        xRequest.CachePolicy = m_NoCachePolicy;
+        xRequest.CachePolicy = m_CachePolicy;
         xRequest.UserAgent = "NMT";
         xRequest.Timeout = 100000;
         if (m_WebProxy != null) {
