@@ -135,8 +135,7 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 				// Now loop through each item, adding it the the sortedList
 				foreach (T Item in this.Items)
 				{
-					object Obj = Item;
-					m_SortedList.Add(prop.GetValue(Obj));
+					m_SortedList.Add(prop.GetValue(Item));
 				}
 
 				// This will use the default comparer to sort. This means that the type of the property
@@ -204,9 +203,9 @@ namespace Jalvanor.JalvaNor.Framework.DataTypes
 					int position = FindFrom(i, Item => Equals(Item, m_UnsortedItems[i]));
 					if (position >= 0 && position != i)
 					{
-						object Old = this[i];
+						T Old = this[i];
 						this[i] = this[position];
-						this[position] = (T)Old;
+						this[position] = Old;
 						i++;
 					}
 					else if (position == i)
