@@ -72,7 +72,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
         private System.Drawing.SolidBrush m_FGBrush;
 
         /// <summary>
-        /// Drawn border lines, depends on the flags in the ExtBorderLines enumeration.
+        /// Drawn border lines, depends on the flags in the BorderLines enumeration.
         /// </summary>
         private BorderLines m_Border;
         /// <summary>
@@ -581,7 +581,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
             }
         }
         /// <summary>
-        /// Inhertited void: Draws border lines depending on ExtBorderLines enumeration flags.
+        /// Inhertited void: Draws border lines depending on BorderLines enumeration flags.
         /// </summary>
         /// <param name="g">Graphics object.</param>
         /// <param name="ClientRect">Current client rectangle.</param>
