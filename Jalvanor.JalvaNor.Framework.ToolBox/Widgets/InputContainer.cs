@@ -26,7 +26,7 @@ namespace Jalvanor.JalvaNor.Framework.ToolBox.Widgets
             {
                 Controls.Add(m_GUI);
                 m_GUI.Location = new System.Drawing.Point(0, 0);
-                m_GUI.Dock = DockStyle.Top;   // keeps its height above the button panel, which the dialog's AutoSize adds
+                m_GUI.Dock = DockStyle.Top;   // keeps its own height; the self-sizing dialog puts the button panel below it
                 m_GUI.Visible = true;
 
                 // set tabstop
